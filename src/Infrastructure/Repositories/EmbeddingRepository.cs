@@ -1,0 +1,51 @@
+using SeldeLia.DevKit.AIChatBot.Domain.Embeddings;
+using SeldeLia.DevKit.Infrastructure.Database;
+using SeldeLia.DevKit.Infrastructure.ServiceBase.Database;
+using MongoDB.Driver;
+
+namespace SeldeLia.DevKit.AIChatBot.Infrastructure.Repositories;
+
+/// <summary>
+/// Repository composed with Embedding default repository methods.
+/// </summary>
+internal class EmbeddingRepository : MongoDbBaseAggregateRepository<Embedding>, IEmbeddingRepository
+{
+    #region Dependencies
+
+    private readonly IMongoCollection<Embedding> _embeddings;
+
+    #endregion
+
+    #region CTor
+
+    public EmbeddingRepository(AIChatBotDbContext dbContext) : base(dbContext.Embeddings)
+    {
+        //Dependencies
+        _embeddings = dbContext.Embeddings;
+    }
+
+    #endregion
+
+    #region Methods
+
+    /// <summary>
+    /// A name counts as unique when no record has it, or when the record that has it is the bot
+    /// itself, so renaming a bot to its current name passes. Only the first match is checked.
+    /// </summary>
+    public bool DisplayNameIsUnique(string botId, string name)
+    {
+        var result = _embeddings.Find(e => e.DisplayName == name).FirstOrDefault();
+        return result == null || result.Id == botId;
+    }
+
+    /// <summary>
+    /// Same rule as the display name check, matched on the system name instead.
+    /// </summary>
+    public bool SystemNameIsUnique(string botId, string name)
+    {
+        var result = _embeddings.Find(e => e.SystemName == name).FirstOrDefault();
+        return result == null || result.Id == botId;
+    }
+
+    #endregion
+}
