@@ -88,7 +88,7 @@ internal class SendAndReceiveImageMessage(IGeminiService geminiService,
             if (referenceImages == null || !referenceImages.Any())
             {
                 geminiResponse = await _geminiService.GenerateImageAsync(
-                    prompt: request.Content,
+                    message: request.Content,
                     parameters: bot.LLMParameters,
                     prompts: prompts
                 );
@@ -96,19 +96,19 @@ internal class SendAndReceiveImageMessage(IGeminiService geminiService,
             else if (referenceImages.Count() == 1)
             {
                 geminiResponse = await _geminiService.GenerateImageAsync(
-                    prompt: request.Content,
+                    message: request.Content,
                     parameters: bot.LLMParameters,
                     prompts: prompts,
-                    imageBase64: referenceImages.First()
+                    referenceImageBase64: referenceImages.First()
                 );
             }
             else
             {
                 geminiResponse = await _geminiService.GenerateImageAsync(
-                    prompt: request.Content,
+                    message: request.Content,
                     parameters: bot.LLMParameters,
                     prompts: prompts,
-                    imagesBase64: referenceImages
+                    referenceImagesBase64: referenceImages
                 );
             }
 

@@ -5,7 +5,7 @@ using SeldeLia.DevKit.AIChatBot.Domain.Embeddings;
 using SeldeLia.DevKit.AIChatBot.Dtos.Chats;
 using SeldeLia.DevKit.AIChatBot.Infrastructure.SemanticKernel;
 using SeldeLia.DevKit.AIChatBot.Services.Chats;
-using SeldeLia.DevKit.Application.Srvices;
+using SeldeLia.DevKit.Application.Services;
 using SeldeLia.DevKit.Core.Extensions;
 using MediatR;
 using Microsoft.Extensions.Logging;
@@ -29,6 +29,7 @@ internal class SendMessage : INotificationHandler<MessageAdded>
     private readonly IEmbeddingGenerator _embeddingGenerator;
     private readonly IEmbeddingRepository _embeddingRepository;
     private readonly ITokenCalculator _tokenCalculator;
+    private readonly ICulture _culture;
 
     public SendMessage(
         SemanticKernelFactory semanticKernelFactory,
@@ -40,7 +41,8 @@ internal class SendMessage : INotificationHandler<MessageAdded>
         IChunkRepository chunkRepository,
         IEmbeddingGenerator embeddingGenerator,
         IEmbeddingRepository embeddingRepository,
-        ITokenCalculator tokenCalculator)
+        ITokenCalculator tokenCalculator,
+        ICulture culture)
     {
         _logger = logger;
         _semanticKernelFactory = semanticKernelFactory;
@@ -52,6 +54,7 @@ internal class SendMessage : INotificationHandler<MessageAdded>
         _embeddingGenerator = embeddingGenerator;
         _embeddingRepository = embeddingRepository;
         _tokenCalculator = tokenCalculator;
+        _culture = culture;
     }
 
     public async Task Handle(MessageAdded request, CancellationToken cancellationToken)
@@ -87,6 +90,7 @@ internal class SendMessage : INotificationHandler<MessageAdded>
                 request.Content,
                 bot.LLMParameters,
                 bot.Prompts,
+                _culture,
                 chatHistoryMessages,
                 embeddingMessages.Select(e => e.Content),
                 cancellationToken);
@@ -120,7 +124,7 @@ internal class SendMessage : INotificationHandler<MessageAdded>
                 }
 
                 // This publish is not awaited.
-                _requestDispatcher.PublishEvent(new BotStreamContentCompleted(request.ChatId, request.BotId, request.UserId, fullBotMessageContent), cancellationToken);
+                _requestDispatcher.PublishEvent(new BotStreamContentCompleted(request.ChatId, request.BotId, request.UserId, fullBotMessageContent, request.MessageId, request.Metadata), cancellationToken);
             }
             catch (OperationCanceledException)
             {
@@ -128,7 +132,7 @@ internal class SendMessage : INotificationHandler<MessageAdded>
 
                 // CancellationToken.None is passed because the original token is already cancelled
                 // and would stop the stop notice from being published.
-                await _requestDispatcher.PublishEvent(new BotStreamContentStopped(request.ChatId, request.BotId, request.UserId), CancellationToken.None);
+                await _requestDispatcher.PublishEvent(new BotStreamContentStopped(request.ChatId, request.BotId, request.UserId, request.MessageId, request.Metadata), CancellationToken.None);
             }
             catch
             {
@@ -147,7 +151,7 @@ internal class SendMessage : INotificationHandler<MessageAdded>
         {
             LogFailedMessage(ex, request, bot);
 
-            await _requestDispatcher.PublishEvent(new BotStreamContentFailed(request.ChatId, request.BotId, request.UserId), cancellationToken);
+            await _requestDispatcher.PublishEvent(new BotStreamContentFailed(request.ChatId, request.BotId, request.UserId, request.MessageId, request.Metadata), cancellationToken);
         }
     }
 
@@ -162,7 +166,7 @@ internal class SendMessage : INotificationHandler<MessageAdded>
             return;
         }
 
-        var result = await _chatService.AddMessageContexts(request.ChatId, request.MessageId, bot.Prompts.Select(p => p.Content), embeddingMessages, cancellationToken);
+        var result = await _chatService.AddMessageContexts(request.ChatId, request.MessageId, bot.GetLocalizedPrompts(_culture).Select(p => p.Content), embeddingMessages, cancellationToken);
         if (!result.IsSuccess)
         {
             _logger.LogError("Failed to add contexts (prompts and embeddings) to message {MessageId}", request.MessageId);
@@ -175,7 +179,7 @@ internal class SendMessage : INotificationHandler<MessageAdded>
     /// </summary>
     private async Task PublishUserMessageSent(MessageAdded request, Bot bot, List<Message> chatHistoryMessages, IEnumerable<GetEmbeddingContextDto> embeddingMessages, CancellationToken cancellationToken)
     {
-        var prompt = bot.Prompts.Sum(p => _tokenCalculator.CalculateTokens(p.Content));
+        var prompt = bot.GetLocalizedPrompts(_culture).Sum(p => _tokenCalculator.CalculateTokens(p.Content));
         var userMessage = chatHistoryMessages.Sum(m => _tokenCalculator.CalculateTokens(m.Content));
         var embeddingMessage = embeddingMessages.Sum(e => _tokenCalculator.CalculateTokens(e.Content));
         var message = _tokenCalculator.CalculateTokens(request.Content);
@@ -243,7 +247,7 @@ internal class SendMessage : INotificationHandler<MessageAdded>
     /// </summary>
     private async Task AddBotMessage(MessageAdded request, string content, CancellationToken cancellationToken)
     {
-        var result = await _chatService.AddBotMessage(request.ChatId, content);
+        var result = await _chatService.AddBotMessage(new SendMessageDto { ChatId = request.ChatId, Content = content, Metadata = request.Metadata }, cancellationToken);
         if (!result.IsSuccess)
         {
             _logger.LogError("Failed to add bot message to chat {ChatId}. The credits will not be subtracted!!!", request.ChatId);

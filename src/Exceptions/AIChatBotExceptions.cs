@@ -3,6 +3,7 @@ using SeldeLia.DevKit.AIChatBot.Resources;
 using SeldeLia.DevKit.Application.Exceptions;
 using SeldeLia.DevKit.Core.Exceptions;
 using SeldeLia.DevKit.Core.Resources;
+using ApplicationException = SeldeLia.DevKit.Application.Exceptions.ApplicationException;
 
 namespace SeldeLia.DevKit.AIChatBot.Exceptions;
 

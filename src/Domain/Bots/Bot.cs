@@ -326,7 +326,7 @@ public sealed class Bot : AggregateRoot
         if (CreditsPerRequest is not null)
         {
             if (CreditsPerRequest <= 0)
-                throw BotExceptions.CreditsPerRequestMinRangeIsInvalid(minRangeValue: 1);
+                throw BotExceptions.CreditsPerRequestMinRangeIsInvalid(min: 1);
         }
 
         // Without a fixed price, charging falls back to token rates, so both must be at least 1 to
@@ -337,12 +337,12 @@ public sealed class Bot : AggregateRoot
             {
                 if (InputTokensPerCredit < 1)
                 {
-                    throw BotExceptions.InputTokensPerCreditMinuteMinRangeIsInvalid(minRangeValue: 1);
+                    throw BotExceptions.InputTokensPerCreditMinuteMinRangeIsInvalid(min: 1);
                 }
 
                 if (OutputTokensPerCredit < 1)
                 {
-                    throw BotExceptions.OutputTokensPerCreditMinRangeIsInvalid(minRangeValue: 1);
+                    throw BotExceptions.OutputTokensPerCreditMinRangeIsInvalid(min: 1);
                 }
             }
         }

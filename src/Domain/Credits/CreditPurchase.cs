@@ -1,6 +1,5 @@
 using SeldeLia.DevKit.Core.Extensions;
 using SeldeLia.DevKit.Domain.ValueObjects;
-using SeldeLia.DevKit.Domain.ValueObjects.Attributes;
 
 namespace SeldeLia.DevKit.AIChatBot.Domain.Credits;
 

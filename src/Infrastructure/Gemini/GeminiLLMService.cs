@@ -1,6 +1,4 @@
-using SeldeLia.DevKit.AIChatBot.Domain.Base;
 using SeldeLia.DevKit.AIChatBot.Domain.Bots;
-using SeldeLia.DevKit.AIChatBot.Domain.LLMs;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 

@@ -1,6 +1,5 @@
 using SeldeLia.DevKit.AIChatBot.Domain.Settings;
 using SeldeLia.DevKit.Infrastructure.Database;
-using SeldeLia.DevKit.Infrastructure.ServiceBase.Database;
 using MongoDB.Driver;
 
 namespace SeldeLia.DevKit.AIChatBot.Infrastructure.Repositories;

@@ -176,10 +176,10 @@ public class SemanticKernelFactory(IEncryptionService encryptionService)
         // Sorting uses the local DateTime part of the offset time, so the offset is ignored.
         foreach (var messageHistory in messagesHistory.OrderBy(m => m.CreationTime.DateTime))
         {
-            var sender = (Sender)messageHistory.Sender;
+            var sender = (MessageSender)messageHistory.Sender;
             switch (sender)
             {
-                case Sender.User:
+                case MessageSender.User:
 
                     chatHistory.AddUserMessage(messageHistory.Content!);
                     break;

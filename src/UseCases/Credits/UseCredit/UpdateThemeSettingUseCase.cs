@@ -2,7 +2,7 @@ using SeldeLia.DevKit.AIChatBot.Domain.Bots;
 using SeldeLia.DevKit.AIChatBot.Domain.Credits;
 using SeldeLia.DevKit.AIChatBot.Exceptions;
 using SeldeLia.DevKit.Application.Commands;
-using SeldeLia.DevKit.Application.Srvices;
+using SeldeLia.DevKit.Application.Services;
 using SeldeLia.DevKit.Core.Helpers;
 using MediatR;
 using Microsoft.Extensions.Logging;
@@ -13,7 +13,7 @@ namespace SeldeLia.DevKit.AIChatBot.UseCases.Credits.UseCredit;
 /// Records one credit-usage entry for a single exchange and returns its id; the bot must exist,
 /// otherwise the handler throws.
 /// </summary>
-internal class UpdateThemeSettingUseCase : BaseCommandHandler, IRequestHandler<UseCreditRequest, CommandResult>
+internal class UpdateThemeSettingUseCase : BaseCommandHandler
 {
     private readonly ICreditRepository _creditRepository;
     private readonly IBotRepository _botRepository;

@@ -1,0 +1,26 @@
+// Namespaces the module's files use without a using of their own.
+global using System.ComponentModel.DataAnnotations;
+global using AutoMapper;
+global using MediatR;
+global using Microsoft.Extensions.Logging;
+global using SeldeLia.DevKit.AIChatBot.Domain.Bots;
+global using SeldeLia.DevKit.AIChatBot.Domain.Chats;
+global using SeldeLia.DevKit.AIChatBot.Domain.Credits;
+global using SeldeLia.DevKit.AIChatBot.Domain.Embeddings;
+global using SeldeLia.DevKit.AIChatBot.Domain.Vectors;
+global using SeldeLia.DevKit.AIChatBot.Dtos.Bots;
+global using SeldeLia.DevKit.AIChatBot.Dtos.Chats;
+global using SeldeLia.DevKit.AIChatBot.Dtos.Credits;
+global using SeldeLia.DevKit.AIChatBot.Exceptions;
+global using SeldeLia.DevKit.AIChatBot.Resources;
+global using SeldeLia.DevKit.Application.Commands;
+global using SeldeLia.DevKit.Application.Queries;
+global using SeldeLia.DevKit.Application.Services;
+global using SeldeLia.DevKit.Contracts.Dtos;
+global using SeldeLia.DevKit.Core.Attributes;
+global using SeldeLia.DevKit.Core.Extensions.StringExtensions;
+global using SeldeLia.DevKit.Core.Helpers;
+global using SeldeLia.DevKit.Core.Resources;
+global using SeldeLia.DevKit.Domain.Entities;
+global using SeldeLia.DevKit.Domain.Events;
+global using SeldeLia.DevKit.Domain.Services;

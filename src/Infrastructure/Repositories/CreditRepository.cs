@@ -1,0 +1,118 @@
+using SeldeLia.DevKit.AIChatBot.Domain.Credits;
+using SeldeLia.DevKit.Infrastructure.Database;
+using MongoDB.Bson;
+using MongoDB.Driver;
+using System.Text.RegularExpressions;
+
+namespace SeldeLia.DevKit.AIChatBot.Infrastructure.Repositories;
+
+/// <summary>
+/// The credit ledger: searches, a user's balance and the per-day usage figures.
+/// </summary>
+internal class CreditRepository(AIChatBotDbContext dbContext)
+    : MongoDbBaseAggregateRepository<Credit>(dbContext.Credits), ICreditRepository
+{
+    private readonly IMongoCollection<Credit> _credits = dbContext.Credits;
+
+    public async Task<IEnumerable<Credit>> SearchAsync(string term, CreditTransactionType? transactionType, int pageNumber, int recordsPerPage, SortOrder sortOrder, DateTime? fromDateTime, DateTime? toDateTime)
+    {
+        var sort = sortOrder == SortOrder.Descending
+            ? Builders<Credit>.Sort.Descending(c => c.CreationTime.DateTime)
+            : Builders<Credit>.Sort.Ascending(c => c.CreationTime.DateTime);
+
+        // pageNumber is 1-based, as in the chat search.
+        return await _credits.Find(GetFilter(term, transactionType, fromDateTime, toDateTime))
+            .Sort(sort)
+            .Skip(recordsPerPage * (pageNumber - 1))
+            .Limit(recordsPerPage)
+            .ToListAsync();
+    }
+
+    public async Task<long> CountAsync(string term, CreditTransactionType? transactionType, DateTime? fromDateTime, DateTime? toDateTime)
+        => await _credits.CountDocumentsAsync(GetFilter(term, transactionType, fromDateTime, toDateTime));
+
+    /// <summary>
+    /// Purchases and free grants add, usages subtract; purchases whose expiry has passed do not count.
+    /// </summary>
+    public async Task<decimal> GetUserCreditsAmount(string userId)
+    {
+        var builder = Builders<Credit>.Filter;
+        var notExpired = builder.Or(
+            builder.Ne(c => c.TransactionType, CreditTransactionType.Purchase),
+            builder.Eq(c => c.Purchase.ExpireDateTime, null),
+            builder.Gt(c => c.Purchase.ExpireDateTime!.DateTime, DateTime.UtcNow));
+
+        var credits = await _credits.Find(builder.Eq(c => c.UserId, userId) & notExpired).ToListAsync();
+
+        return credits.Sum(c => c.TransactionType == CreditTransactionType.Usage ? -c.Amount : c.Amount);
+    }
+
+    public async Task<Credit?> GetByMessageId(string id)
+        => await _credits.Find(c => c.Usage.MessageId == id).FirstOrDefaultAsync();
+
+    /// <summary>
+    /// A blank bot id looks for a grant of any bot.
+    /// </summary>
+    public async Task<bool> FreeCreditsIsAlreadyGranted(string userId, string botId)
+    {
+        var builder = Builders<Credit>.Filter;
+        var filter = builder.Eq(c => c.UserId, userId) & builder.Eq(c => c.TransactionType, CreditTransactionType.GrantFree);
+        if (!botId.IsNullOrEmptyOrWhiteSpace())
+            filter &= builder.Eq(c => c.BotId, botId);
+
+        return await _credits.Find(filter).AnyAsync();
+    }
+
+    public async Task<Dictionary<DateTime, long>> GetCreditUsageCountByDay(string userId, string botId, DateTime fromDateTime, DateTime toDateTime)
+        => (await GetUsages(userId, botId, fromDateTime, toDateTime))
+            .GroupBy(c => c.CreationTime.DateTime.Date)
+            .ToDictionary(g => DateTime.SpecifyKind(g.Key, DateTimeKind.Unspecified), g => g.LongCount());
+
+    public async Task<Dictionary<DateTime, decimal>> GetCreditUsageSumByDay(string userId, string botId, DateTime fromDateTime, DateTime toDateTime)
+        => (await GetUsages(userId, botId, fromDateTime, toDateTime))
+            .GroupBy(c => c.CreationTime.DateTime.Date)
+            .ToDictionary(g => DateTime.SpecifyKind(g.Key, DateTimeKind.Unspecified), g => g.Sum(c => c.Amount));
+
+    /// <summary>
+    /// Usage records in the range, of the user and the bot when they are given; days are UTC days.
+    /// </summary>
+    private async Task<List<Credit>> GetUsages(string userId, string botId, DateTime fromDateTime, DateTime toDateTime)
+    {
+        var builder = Builders<Credit>.Filter;
+        var filter = builder.Eq(c => c.TransactionType, CreditTransactionType.Usage)
+                     & builder.Gte(c => c.CreationTime.DateTime, fromDateTime.ToUniversalTime())
+                     & builder.Lte(c => c.CreationTime.DateTime, toDateTime.ToUniversalTime());
+        if (!userId.IsNullOrEmptyOrWhiteSpace()) filter &= builder.Eq(c => c.UserId, userId);
+        if (!botId.IsNullOrEmptyOrWhiteSpace()) filter &= builder.Eq(c => c.BotId, botId);
+
+        return await _credits.Find(filter).ToListAsync();
+    }
+
+    /// <summary>
+    /// The term matches, case-insensitively and as literal text, the user, the bot, the plan, the
+    /// subscription, the order or the chat of a record.
+    /// </summary>
+    private static FilterDefinition<Credit> GetFilter(string term, CreditTransactionType? transactionType, DateTime? fromDateTime, DateTime? toDateTime)
+    {
+        var builder = Builders<Credit>.Filter;
+        List<FilterDefinition<Credit>> filters = [];
+
+        if (transactionType is not null) filters.Add(builder.Eq(c => c.TransactionType, transactionType.Value));
+        if (fromDateTime is not null) filters.Add(builder.Gte(c => c.CreationTime.DateTime, fromDateTime.Value.ToUniversalTime()));
+        if (toDateTime is not null) filters.Add(builder.Lte(c => c.CreationTime.DateTime, toDateTime.Value.ToUniversalTime()));
+
+        if (!term.IsNullOrEmptyOrWhiteSpace())
+        {
+            var pattern = new BsonRegularExpression(Regex.Escape(term.Trim()), "i");
+            filters.Add(builder.Or(
+                builder.Regex(c => c.UserId, pattern),
+                builder.Regex(c => c.BotId, pattern),
+                builder.Regex(c => c.Purchase.PlanId, pattern),
+                builder.Regex(c => c.Purchase.SubscriptionId, pattern),
+                builder.Regex(c => c.Purchase.OrderId, pattern),
+                builder.Regex(c => c.Usage.ChatId, pattern)));
+        }
+
+        return filters.Count > 0 ? builder.And(filters) : builder.Empty;
+    }
+}

@@ -1,0 +1,44 @@
+using SeldeLia.DevKit.AIChatBot.Domain.Credits;
+using SeldeLia.DevKit.AIChatBot.Dtos.Credits;
+using SeldeLia.DevKit.AIChatBot.UseCases.Credits.GetCredit;
+using SeldeLia.DevKit.AIChatBot.UseCases.Credits.GetUserCredit;
+using SeldeLia.DevKit.AIChatBot.UseCases.Credits.GetUserCreditsAmount;
+using SeldeLia.DevKit.AIChatBot.UseCases.Credits.PurchaseCredit;
+using SeldeLia.DevKit.AIChatBot.UseCases.Credits.SearchCredits;
+using SeldeLia.DevKit.AIChatBot.UseCases.Credits.UseCredit;
+using SeldeLia.DevKit.Application.Services;
+using SeldeLia.DevKit.Contracts.Dtos;
+using SeldeLia.DevKit.Core.Helpers;
+
+namespace SeldeLia.DevKit.AIChatBot.Services.Credits;
+
+/// <summary>
+/// Application-facing facade: every member forwards to the request dispatcher as a command or query
+/// and returns its Result unchanged, so validation and failures come from the handlers.
+/// </summary>
+internal class CreditService(IRequestDispatcher requestDispatcher)
+    : ApplicationService(requestDispatcher), ICreditService, IInternalCreditService
+{
+    public Task<Result<GetCreditDto>> GetCredit(string id)
+        => _requestDispatcher.SendQuery(new GetCreditRequest(id));
+
+    public Task<Result<IEnumerable<GetUserCreditDto>>> GetUserCreditsGroupedByBots(string userId)
+        => _requestDispatcher.SendQuery(new GetUserCreditRequest(userId));
+
+    /// <summary>
+    /// Paging, sort order and the date range are passed through exactly as given.
+    /// </summary>
+    public Task<Result<SearchOutputDto<GetCreditDto>>> SearchCredits(SearchCreditsInputDto input)
+        => _requestDispatcher.SendQuery(new SearchCreditsRequest(input.Term!, input.TransactionType, input.RecordsPerPage,
+            input.PageNumber, input.SortOrder, input.FromDateTime, input.ToDateTime));
+
+    public Task<Result<decimal>> GetUserCreditsAmount(string userId)
+        => _requestDispatcher.SendQuery(new GetUserCreditsAmountRequest(userId));
+
+    public Task<Result<CommandResult>> UseCredit(string messageId, string chatId, string botId, string userId, int messageTokens, int promptTokens, int historyTokens, int embeddingTokens, TokenType tokenType)
+        => _requestDispatcher.SendCommand(new UseCreditRequest(messageId, chatId, botId, userId, messageTokens, promptTokens,
+            historyTokens, embeddingTokens, tokenType));
+
+    public Task<Result<CommandResult>> PurchaseCredit(string userId, string subscriptionId, string orderId, string planId, decimal credits, DateTime? expireUtcDateTime)
+        => _requestDispatcher.SendCommand(new PurchaseCreditRequest(userId, subscriptionId, planId, credits, expireUtcDateTime, orderId));
+}
