@@ -19,6 +19,14 @@ public sealed class ModuleFixture : IAsyncLifetime
     /// <summary>A service of a new scope.</summary>
     public T Get<T>() where T : notnull => Host.Services.CreateScope().ServiceProvider.GetRequiredService<T>();
 
+    /// <summary>Moves an entity's creation time, as if it had been made then.</summary>
+    public static T MadeAt<T>(T entity, DateTime utc) where T : SeldeLia.DevKit.Domain.Entities.Entity
+    {
+        typeof(SeldeLia.DevKit.Domain.Entities.Entity).GetProperty("CreationTime")!
+            .SetValue(entity, SeldeLia.DevKit.Domain.ValueObjects.Timestamp.Create(utc));
+        return entity;
+    }
+
     /// <summary>A name no other test uses.</summary>
     public static string Unique(string prefix) => prefix + "_" + Guid.NewGuid().ToString("N")[..8];
 }
