@@ -111,8 +111,8 @@ namespace SeldeLia.DevKit.Domain.ValueObjects
         /// <summary>A timestamp of the given time, taken as UTC.</summary>
         public static Timestamp Create(DateTime utcDateTime) => new(utcDateTime);
 
-        /// <summary>The time in the server's local time zone.</summary>
-        public DateTime ToLocalTime() => DateTime.ToLocalTime();
+        /// <summary>The same point in time in the server's local time zone (the day fields stay UTC).</summary>
+        public Timestamp ToLocalTime() => this with { DateTime = DateTime.ToLocalTime() };
 
         /// <inheritdoc />
         protected override void CheckPolicies() { }

@@ -19,6 +19,12 @@ public interface ICreditRepository : IBaseAggregateRepository<Credit>
 
     Task<decimal> GetUserCreditsAmount(string userId);
 
+    /// <summary>
+    /// The user's credit records that count toward the balance: purchases whose expiry has passed are
+    /// left out.
+    /// </summary>
+    Task<IEnumerable<Credit>> GetUserCredits(string userId);
+
     Task<Credit?> GetByMessageId(string id);
 
     Task<bool> FreeCreditsIsAlreadyGranted(string userId, string botId);

@@ -35,6 +35,9 @@ internal class CreditRepository(AIChatBotDbContext dbContext)
     /// Purchases and free grants add, usages subtract; purchases whose expiry has passed do not count.
     /// </summary>
     public async Task<decimal> GetUserCreditsAmount(string userId)
+        => (await GetUserCredits(userId)).Sum(c => c.TransactionType == CreditTransactionType.Usage ? -c.Amount : c.Amount);
+
+    public async Task<IEnumerable<Credit>> GetUserCredits(string userId)
     {
         var builder = Builders<Credit>.Filter;
         var notExpired = builder.Or(
@@ -42,9 +45,7 @@ internal class CreditRepository(AIChatBotDbContext dbContext)
             builder.Eq(c => c.Purchase.ExpireDateTime, null),
             builder.Gt(c => c.Purchase.ExpireDateTime!.DateTime, DateTime.UtcNow));
 
-        var credits = await _credits.Find(builder.Eq(c => c.UserId, userId) & notExpired).ToListAsync();
-
-        return credits.Sum(c => c.TransactionType == CreditTransactionType.Usage ? -c.Amount : c.Amount);
+        return await _credits.Find(builder.Eq(c => c.UserId, userId) & notExpired).ToListAsync();
     }
 
     public async Task<Credit?> GetByMessageId(string id)
