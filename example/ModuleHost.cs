@@ -54,7 +54,7 @@ public sealed class ModuleHost : IAsyncDisposable
         {
             var mongo = MongoStandInServer.Start();
             var qdrant = await QdrantStandInServer.StartAsync();
-            var model = await ModelStandInServer.StartAsync();
+            var model = await ModelStandInServer.StartAsync(builder.Configuration.GetValue<int>("StandIns:ModelServerPort"));
             standIns.AddRange([new AsyncDisposable(mongo.Dispose), qdrant, model]);
             builder.Configuration.AddInMemoryCollection(new Dictionary<string, string?>
             {

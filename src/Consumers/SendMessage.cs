@@ -71,6 +71,12 @@ internal class SendMessage : INotificationHandler<MessageAdded>
             return;
         }
 
+        // Image bots are answered by SendAndReceiveImageMessage.
+        if (bot.BotType == BotType.ImageGeneration)
+        {
+            return;
+        }
+
         try
         {
             var chat = await _chatRepository.GetByIdAsync(request.ChatId);

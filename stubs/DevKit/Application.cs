@@ -146,27 +146,35 @@ namespace SeldeLia.DevKit.Application.Services
         Task<string> GetBase64FromFileUrl(string fileUrl);
     }
 
-    /// <summary>The dispatcher on MediatR: DataAnnotations validation, then the handler; failures become results.</summary>
-    internal sealed class RequestDispatcher(IMediator mediator, IServiceProvider serviceProvider, ILogger<RequestDispatcher> logger)
+    /// <summary>
+    /// The dispatcher on MediatR: each command, query and event is handled in a DI scope of its own, as
+    /// messages on the platform are, so work a handler leaves running outlives the caller's scope.
+    /// Commands and queries are validated with DataAnnotations first; failures become results.
+    /// </summary>
+    internal sealed class RequestDispatcher(IServiceScopeFactory scopeFactory, ILogger<RequestDispatcher> logger)
         : IRequestDispatcher
     {
         public Task<Result<CommandResult>> SendCommand(BaseCommand command, CancellationToken cancellationToken = default) =>
-            Run(command, () => mediator.Send(command, cancellationToken));
+            Run(command, (mediator, ct) => mediator.Send(command, ct), cancellationToken);
 
         public Task<Result<T>> SendQuery<T>(BaseQuery<T> query, CancellationToken cancellationToken = default) =>
-            Run(query, () => mediator.Send(query, cancellationToken));
+            Run(query, (mediator, ct) => mediator.Send(query, ct), cancellationToken);
 
-        public Task PublishEvent(INotification notification, CancellationToken cancellationToken = default) =>
-            mediator.Publish(notification, cancellationToken);
-
-        private async Task<Result<T>> Run<T>(object request, Func<Task<T>> handle)
+        public async Task PublishEvent(INotification notification, CancellationToken cancellationToken = default)
         {
+            using var scope = scopeFactory.CreateScope();
+            await scope.ServiceProvider.GetRequiredService<IMediator>().Publish(notification, cancellationToken);
+        }
+
+        private async Task<Result<T>> Run<T>(object request, Func<IMediator, CancellationToken, Task<T>> handle, CancellationToken cancellationToken)
+        {
+            using var scope = scopeFactory.CreateScope();
             var errors = new List<ValidationResult>();
-            if (!Validator.TryValidateObject(request, new ValidationContext(request, serviceProvider, null), errors, true))
+            if (!Validator.TryValidateObject(request, new ValidationContext(request, scope.ServiceProvider, null), errors, true))
                 return Result<T>.Failure(errors.Select(e => e.ErrorMessage ?? ""));
             try
             {
-                return Result<T>.Success(await handle());
+                return Result<T>.Success(await handle(scope.ServiceProvider.GetRequiredService<IMediator>(), cancellationToken));
             }
             catch (LocalizedException ex)
             {

@@ -12,7 +12,7 @@ public sealed class ModuleFixture : IAsyncLifetime
     public ModuleHost Host { get; private set; } = null!;
 
     public async Task InitializeAsync() =>
-        Host = await ModuleHost.StartAsync(["--environment", "Development", "--StandIns:StartInProcess", "true"]);
+        Host = await ModuleHost.StartAsync(["--environment", "Development", "--StandIns:StartInProcess", "true", "--StandIns:ModelServerPort", "0"]);
 
     public async Task DisposeAsync() => await Host.DisposeAsync();
 
