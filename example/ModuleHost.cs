@@ -83,7 +83,8 @@ public sealed class ModuleHost : IAsyncDisposable
         services.AddPlatformStandIns(applicationSettings);
         services.AddSingleton(configuration.GetSection("MongoDb").Get<MongoDbSettings>()!);
         services.AddHangfire(config => config.UseInMemoryStorage());
-        services.AddHangfireServer(options => options.WorkerCount = 2);
+        // One worker: the embedding jobs of a knowledge base save it version-guarded, so they run in turn.
+        services.AddHangfireServer(options => options.WorkerCount = 1);
 
         // Gemini's requests go to the host that the Gemini:BaseUrl setting names.
         var geminiBaseUrl = new Uri(configuration["Gemini:BaseUrl"]!);
