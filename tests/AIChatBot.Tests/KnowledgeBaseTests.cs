@@ -112,8 +112,11 @@ public class KnowledgeBaseTests(ModuleFixture fixture)
         Assert.True((await Embeddings.RemoveDocument(embeddingId, document.Id)).IsSuccess);
         Assert.Contains("0 context passage(s)", await Ask());
 
+        var systemName = (await Embeddings.GetEmbedding(embeddingId)).Value.SystemName;
         Assert.True((await Embeddings.RemoveEmbedding(embeddingId)).IsSuccess);
         Assert.Equal("", (await bots.GetBot(botId)).Value.EmbeddingId);
+        var qdrant = new Qdrant.Client.QdrantClient("127.0.0.1", fixture.Get<IConfiguration>().GetValue<int>("AIChatBot:QdrantDB:Port"));
+        Assert.False(await qdrant.CollectionExistsAsync(systemName));
     }
 
     [Theory]

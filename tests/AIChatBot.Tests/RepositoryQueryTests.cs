@@ -95,4 +95,21 @@ public class RepositoryQueryTests(ModuleFixture fixture)
         Assert.Equal(new Dictionary<DateTime, long> { [day.Date] = 2 }, await repository.GetCreditUsageCountByDay(user, bot, day.Date, day.Date.AddDays(1)));
         Assert.Equal(new Dictionary<DateTime, decimal> { [day.Date] = 1.75m }, await repository.GetCreditUsageSumByDay(user, "", day.Date, day.Date.AddDays(1)));
     }
+
+    [Fact]
+    public async Task A_save_from_a_stale_read_is_refused_and_events_are_not_stored()
+    {
+        var repository = fixture.Get<IChatRepository>();
+        var chat = await AddChat("bot", "user", Now, "first");
+        var first = (await repository.GetByIdAsync(chat.Id))!;
+        var second = (await repository.GetByIdAsync(chat.Id))!;
+        Assert.Empty(first.GetDomainEvents());
+
+        first.AddMessage("one", MessageSender.User);
+        await repository.ConcurrencySafeUpdateAsync(first, first.Version);
+        second.AddMessage("two", MessageSender.User);
+        var refused = await Assert.ThrowsAsync<SeldeLia.DevKit.Domain.Exceptions.DomainException>(() => repository.ConcurrencySafeUpdateAsync(second, second.Version));
+        Assert.Equal("The record was changed by someone else. Please reload it and try again.", refused.Message);
+        Assert.Equal(["one"], (await repository.GetByIdAsync(chat.Id))!.Messages.Select(m => m.Content));
+    }
 }
