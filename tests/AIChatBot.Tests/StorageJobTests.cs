@@ -94,6 +94,7 @@ public class StorageJobTests(ModuleFixture fixture)
         Assert.Equal(marker, chat.Metadata["topic"]);
         Assert.Equal(chatId, (await chats.GetChatDetails(chatId)).Value.Chat.Id);
         Assert.Empty((await chats.GetChatMessages(chatId, "user-2")).Value);
+        Assert.Equal("Access denied.", Assert.Single((await chats.GetChatMessages(chatId, "user-1")).Errors));
 
         Assert.Single((await chats.SearchUserChats(new SearchUserChatInputDto { UserId = "user-2", BotId = botId, Term = marker })).Value);
         var byMetadata = (await chats.SearchChats(new SearchChatsInputDto { Term = marker.ToUpperInvariant() })).Value;
