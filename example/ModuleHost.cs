@@ -171,19 +171,6 @@ public sealed class EventRecorder
     /// <summary>A copy of the events so far.</summary>
     public IReadOnlyList<INotification> All { get { lock (_events) return [.. _events]; } }
 
-    /// <summary>Waits until an event of type T that fits the condition has been published.</summary>
-    public async Task<T> WaitFor<T>(Func<T, bool>? condition = null, int timeoutSeconds = 30) where T : INotification
-    {
-        var deadline = DateTime.UtcNow.AddSeconds(timeoutSeconds);
-        while (DateTime.UtcNow < deadline)
-        {
-            if (All.OfType<T>().FirstOrDefault(e => condition?.Invoke(e) ?? true) is { } found)
-                return found;
-            await Task.Delay(50);
-        }
-        throw new TimeoutException($"No {typeof(T).Name} was published within {timeoutSeconds} s.");
-    }
-
     internal void Record(INotification notification)
     {
         lock (_events) _events.Add(notification);

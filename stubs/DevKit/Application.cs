@@ -47,11 +47,7 @@ namespace SeldeLia.DevKit.Application.Commands
 namespace SeldeLia.DevKit.Application.Queries
 {
     /// <summary>Options of a query.</summary>
-    public class QueryOptions
-    {
-        /// <summary>When true the dispatcher does not log the query.</summary>
-        public bool DoNotLog { get; set; }
-    }
+    public class QueryOptions { }
 
     /// <summary>A request that reads state.</summary>
     public abstract class BaseQuery<T>(QueryOptions? options = null) : IRequest<T>

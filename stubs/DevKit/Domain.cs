@@ -33,9 +33,8 @@ namespace SeldeLia.DevKit.Domain.Entities
     /// <summary>The root of a consistency boundary: versioned, raising domain events.</summary>
     public abstract class AggregateRoot : Entity
     {
-        // Fields, not properties, so that they are never stored.
+        // A field, not a property, so that the events are never stored.
         private List<IDomainEvent>? _domainEvents;
-        private List<string>? _changes;
 
         /// <summary>Stored version, raised by each guarded save.</summary>
         public long Version { get; set; }
@@ -43,21 +42,14 @@ namespace SeldeLia.DevKit.Domain.Entities
         /// <summary>The events raised since the aggregate was loaded or made.</summary>
         public IReadOnlyList<IDomainEvent> GetDomainEvents() => _domainEvents ?? [];
 
-        /// <summary>The names of the changes made since the aggregate was loaded or made.</summary>
-        public IReadOnlyList<string> GetChanges() => _changes ?? [];
-
         /// <summary>Checks the aggregate's invariants; the repositories call it before a save.</summary>
         public void EnsureInvariants() => CheckInvariants();
 
         /// <summary>Queues an event to publish after the save.</summary>
         protected void AddDomainEvent(IDomainEvent domainEvent) => (_domainEvents ??= []).Add(domainEvent);
 
-        /// <summary>Records the name of a change and stamps the modification time.</summary>
-        protected void TrackChange(string change)
-        {
-            (_changes ??= []).Add(change);
-            UpdateModificationTime();
-        }
+        /// <summary>Marks a change, named for the event it raised, by stamping the modification time.</summary>
+        protected void TrackChange(string change) => UpdateModificationTime();
 
         /// <summary>Throws when the aggregate is in a state it must never be saved in.</summary>
         protected abstract void CheckInvariants();

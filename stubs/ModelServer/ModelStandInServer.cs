@@ -33,10 +33,8 @@ public sealed class ModelStandInServer : IAsyncDisposable, IDisposable
         builder.Logging.AddConsole().SetMinimumLevel(LogLevel.Warning);
         var app = builder.Build();
 
-        app.MapGet("/", () => "Ollama is running");
         app.MapPost("/api/chat", ctx => WithJson(ctx, body => OllamaStandIn.ChatAsync(ctx, body)));
         app.MapPost("/api/embed", ctx => WithJson(ctx, body => OllamaStandIn.EmbedAsync(ctx, body)));
-        app.MapPost("/api/embeddings", ctx => WithJson(ctx, body => OllamaStandIn.LegacyEmbeddingsAsync(ctx, body)));
         app.MapPost("/v1beta/models/{model}:generateContent",
             (HttpContext ctx, string model) => WithJson(ctx, body => GeminiStandIn.GenerateContentAsync(ctx, model, body)));
 

@@ -1,5 +1,5 @@
 // Stand-in for the model services (Ollama, Gemini): the Ollama part. /api/chat answers (NDJSON stream
-// or one object) with text built from the request; /api/embed and /api/embeddings return hashed
+// or one object) with text built from the request; /api/embed returns hashed
 // bag-of-words + character-trigram vectors of ModelStandInServer.EmbeddingSize dimensions.
 using System.Text;
 using System.Text.Json.Nodes;
@@ -94,10 +94,6 @@ internal static class OllamaStandIn
             prompt_eval_count = inputs.Sum(ModelStandInServer.CountWords),
         });
     }
-
-    /// <summary>POST /api/embeddings (older API): one "prompt" in, one "embedding" out.</summary>
-    public static Task LegacyEmbeddingsAsync(HttpContext ctx, JsonObject body) =>
-        ModelStandInServer.WriteJson(ctx, new { embedding = Embed((string?)body["prompt"] ?? "") });
 
     /// <summary>
     /// Hashed bag of lower-cased words (weight 1) and their character trigrams (weight 0.5), L2-normalized.

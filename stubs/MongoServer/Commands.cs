@@ -53,57 +53,9 @@ internal sealed class Commands
                     { "localTime", new BsonDateTime(DateTime.UtcNow) }, { "logicalSessionTimeoutMinutes", 30 },
                     { "connectionId", connectionId }, { "minWireVersion", 0 }, { "maxWireVersion", 21 }, { "readOnly", false },
                 });
-            case "ping": case "endSessions": case "killSessions": case "killAllSessions": case "refreshSessions":
-            case "abortTransaction": case "commitTransaction": case "getLastError": case "resetError":
+            case "ping": case "endSessions":
                 return Ok();
-            case "buildInfo": case "buildinfo":
-                return Ok(new BsonDocument
-                {
-                    { "version", "7.0.0" }, { "versionArray", new BsonArray { 7, 0, 0, 0 } }, { "gitVersion", "stand-in" },
-                    { "modules", new BsonArray() }, { "bits", 64 }, { "maxBsonObjectSize", 16 * 1024 * 1024 }, { "storageEngines", new BsonArray { "inMemory" } },
-                });
-            case "getParameter":
-                return Ok(new BsonDocument("featureCompatibilityVersion", new BsonDocument("version", "7.0")));
-            case "whatsmyuri": return Ok(new BsonDocument("you", "127.0.0.1"));
-            case "connectionStatus":
-                return Ok(new BsonDocument("authInfo", new BsonDocument { { "authenticatedUsers", new BsonArray() }, { "authenticatedUserRoles", new BsonArray() } }));
-            case "listDatabases":
-                return Ok(new BsonDocument
-                {
-                    { "databases", new BsonArray(_store.Databases.Select(d => new BsonDocument { { "name", d }, { "sizeOnDisk", 0L }, { "empty", false } })) },
-                    { "totalSize", 0L },
-                });
-            case "dropDatabase": _store.DropDatabase(db); return Ok(new BsonDocument("dropped", db));
-            case "create":
-                _store.GetOrCreate(db, arg.AsString, out bool created);
-                return created ? Ok() : throw new MongoError(48, "NamespaceExists", $"Collection {db}.{arg.AsString} already exists.");
-            case "drop":
-                _store.Drop(db, arg.AsString);
-                return Ok(new BsonDocument("ns", $"{db}.{arg.AsString}"));
-            case "listCollections":
-            {
-                var infos = _store.Collections(db).Select(c => new BsonDocument
-                {
-                    { "name", c.Name }, { "type", "collection" }, { "options", new BsonDocument() },
-                    { "info", new BsonDocument("readOnly", false) }, { "idIndex", c.Coll.Indexes[0] },
-                }).Where(d => Query.Matches(d, cmd.GetValue("filter", new BsonDocument()).AsBsonDocument)).ToList();
-                return _store.CursorReply($"{db}.$cmd.listCollections", infos, BatchSize(cmd));
-            }
-            case "listIndexes":
-            {
-                var coll = _store.Get(db, arg.AsString) ?? throw new MongoError(26, "NamespaceNotFound", $"ns does not exist: {db}.{arg.AsString}");
-                return _store.CursorReply(coll.Ns, coll.Indexes.ToList(), BatchSize(cmd));
-            }
             case "createIndexes": return CreateIndexes(cmd, db);
-            case "dropIndexes": case "deleteIndexes":
-            {
-                var coll = _store.Get(db, arg.AsString) ?? throw new MongoError(26, "NamespaceNotFound", $"ns not found {db}.{arg.AsString}");
-                int before = coll.Indexes.Count;
-                var which = cmd["index"];
-                coll.Indexes.RemoveAll(i => i["name"] != "_id_" && (which == "*" || i["name"] == which || Values.Equal(i["key"], which)
-                    || (which is BsonArray names && names.Contains(i["name"]))));
-                return Ok(new BsonDocument("nIndexesWas", before));
-            }
             case "find": return Find(cmd, db);
             case "getMore": return _store.GetMore(arg.ToInt64(), BatchSize(cmd, "batchSize"));
             case "killCursors":
@@ -125,12 +77,6 @@ internal sealed class Commands
                 var docs = Pipeline.Run(coll?.Docs ?? [], pipeline, Let(cmd));
                 return _store.CursorReply($"{db}.{(arg.IsString ? arg.AsString : "$cmd.aggregate")}", docs, BatchSize(cmd));
             }
-            case "count":
-            {
-                var docs = Match(db, arg.AsString, cmd.GetValue("query", BsonNull.Value) as BsonDocument).Skip(cmd.GetValue("skip", 0).ToInt32());
-                long limit = cmd.GetValue("limit", 0).ToInt64();
-                return Ok(new BsonDocument("n", (limit != 0 ? docs.Take((int)Math.Abs(limit)) : docs).Count()));
-            }
             case "distinct":
             {
                 var key = cmd["key"].AsString.Split('.');
@@ -143,7 +89,6 @@ internal sealed class Commands
             case "insert": return Insert(cmd, db);
             case "update": return UpdateCommand(cmd, db);
             case "delete": return Delete(cmd, db);
-            case "findAndModify": case "findandmodify": return FindAndModify(cmd, db);
             default:
                 throw new MongoError(59, "CommandNotFound", $"no such command: '{name}'");
         }
@@ -204,63 +149,37 @@ internal sealed class Commands
         return WriteReply(n, errors);
     }
 
+    /// <summary>
+    /// Replacement updates (what the repositories' ReplaceOne sends): the first matching document is
+    /// replaced, keeping its _id. Update operators and upserts are refused.
+    /// </summary>
     private BsonDocument UpdateCommand(BsonDocument cmd, string db)
     {
         var coll = _store.GetOrCreate(db, cmd[0].AsString, out _);
         bool ordered = cmd.GetValue("ordered", true).ToBoolean();
         var statements = cmd["updates"].AsBsonArray;
         var errors = new List<BsonDocument>();
-        var upserted = new BsonArray();
         int n = 0, modified = 0;
         for (int i = 0; i < statements.Count; i++)
         {
             var s = statements[i].AsBsonDocument;
             try
             {
-                var (matched, changed, upsertedId) = UpdateOne(coll, s["q"].AsBsonDocument, s["u"],
-                    s.GetValue("multi", false).ToBoolean(), s.GetValue("upsert", false).ToBoolean(), null, out _, out _);
-                n += matched; modified += changed;
-                if (upsertedId is not null) { n++; upserted.Add(new BsonDocument { { "index", i }, { "_id", upsertedId } }); }
+                if (s["u"] is not BsonDocument u || (u.ElementCount > 0 && u.GetElement(0).Name.StartsWith('$')) || s.GetValue("upsert", false).ToBoolean())
+                    throw new MongoError(9, "FailedToParse", "only replacement updates are supported by the stand-in");
+                var target = coll.Docs.FirstOrDefault(d => Query.Matches(d, s["q"].AsBsonDocument));
+                if (target is null) continue;
+                var replacement = new BsonDocument("_id", target["_id"]);
+                foreach (var e in u) replacement[e.Name] = e.Value.DeepClone();
+                if (!Values.Equal(replacement["_id"], target["_id"]))
+                    throw new MongoError(66, "ImmutableField", "Performing an update on the path '_id' would modify the immutable field '_id'");
+                coll.CheckUnique(replacement, target);
+                n++;
+                if (!replacement.Equals(target)) { coll.Docs[coll.Docs.IndexOf(target)] = replacement; modified++; }
             }
             catch (MongoError e) { errors.Add(WriteError(i, e)); if (ordered) break; }
         }
-        var extra = new BsonDocument("nModified", modified);
-        if (upserted.Count > 0) extra["upserted"] = upserted;
-        return WriteReply(n, errors, extra);
-    }
-
-    /// <summary>Applies one update statement; returns matched and modified counts and the _id of an upserted document.</summary>
-    private static (int Matched, int Modified, BsonValue? UpsertedId) UpdateOne(Collection coll, BsonDocument q, BsonValue u, bool multi, bool upsert,
-        BsonDocument? sort, out BsonDocument? before, out BsonDocument? after)
-    {
-        before = after = null;
-        if (u is BsonDocument ud && !Update.IsOperatorUpdate(ud) && multi)
-            throw new MongoError(9, "FailedToParse", "multi update is not supported for replacement-style update");
-        var targets = coll.Docs.Where(d => Query.Matches(d, q)).ToList();
-        if (sort is not null) targets = Pipeline.Sort(targets, sort);
-        if (!multi) targets = targets.Take(1).ToList();
-        if (targets.Count == 0)
-        {
-            if (!upsert) return (0, 0, null);
-            var querySeed = Update.Seed(q);
-            var seed = Update.IsOperatorUpdate(u) || u is BsonArray ? querySeed : new BsonDocument();
-            if (!seed.Contains("_id") && querySeed.TryGetValue("_id", out var qid)) seed["_id"] = qid;
-            var doc = Update.Apply(seed, u, true);
-            if (!doc.Contains("_id")) doc.InsertAt(0, new BsonElement("_id", ObjectId.GenerateNewId()));
-            coll.CheckUnique(doc);
-            coll.Docs.Add(doc);
-            after = doc;
-            return (0, 0, doc["_id"]);
-        }
-        int modified = 0;
-        foreach (var doc in targets)
-        {
-            var updated = Update.Apply(doc, u, false);
-            coll.CheckUnique(updated, doc);
-            if (!updated.Equals(doc)) { coll.Docs[coll.Docs.IndexOf(doc)] = updated; modified++; }
-            before = doc; after = updated;
-        }
-        return (targets.Count, modified, null);
+        return WriteReply(n, errors, new BsonDocument("nModified", modified));
     }
 
     private BsonDocument Delete(BsonDocument cmd, string db)
@@ -276,33 +195,6 @@ internal sealed class Commands
             n += coll.Docs.RemoveAll(d => set.Contains(d));
         }
         return WriteReply(n, []);
-    }
-
-    private BsonDocument FindAndModify(BsonDocument cmd, string db)
-    {
-        var coll = _store.GetOrCreate(db, cmd[0].AsString, out _);
-        var q = cmd.GetValue("query", new BsonDocument()).AsBsonDocument;
-        var sort = cmd.GetValue("sort", BsonNull.Value) as BsonDocument;
-        var last = new BsonDocument();
-        BsonValue value = BsonNull.Value;
-        if (cmd.GetValue("remove", false).ToBoolean())
-        {
-            var targets = coll.Docs.Where(d => Query.Matches(d, q)).ToList();
-            if (sort is not null) targets = Pipeline.Sort(targets, sort);
-            var doc = targets.FirstOrDefault();
-            if (doc is not null) { coll.Docs.Remove(doc); value = doc; }
-            last["n"] = doc is null ? 0 : 1;
-        }
-        else
-        {
-            var (matched, _, upsertedId) = UpdateOne(coll, q, cmd["update"], false, cmd.GetValue("upsert", false).ToBoolean(), sort, out var before, out var after);
-            last["n"] = upsertedId is null ? matched : 1;
-            last["updatedExisting"] = matched > 0;
-            if (upsertedId is not null) last["upserted"] = upsertedId;
-            value = (cmd.GetValue("new", false).ToBoolean() ? after : before) ?? (BsonValue)BsonNull.Value;
-        }
-        if (value is BsonDocument vd && cmd.TryGetValue("fields", out var f) && f is BsonDocument { ElementCount: > 0 } fd) value = Pipeline.Project(vd, fd);
-        return Ok(new BsonDocument { { "lastErrorObject", last }, { "value", value } });
     }
 
     private BsonDocument CreateIndexes(BsonDocument cmd, string db)

@@ -16,25 +16,16 @@ internal static class Pipeline
             {
                 "$match" => docs.Where(d => Query.Matches(d, arg.AsBsonDocument, vars)).ToList(),
                 "$project" => docs.Select(d => Project(d, arg.AsBsonDocument, vars)).ToList(),
-                "$addFields" or "$set" => docs.Select(d => AddFields(d, arg.AsBsonDocument, vars)).ToList(),
-                "$unset" => docs.Select(d => Project(d, Exclusions(arg), vars)).ToList(),
-                "$replaceRoot" or "$replaceWith" => docs.Select(d => Expr.Eval(stage.Name == "$replaceRoot" ? arg["newRoot"] : arg, new Expr.Ctx(d, vars)) as BsonDocument
-                    ?? throw new MongoError(40228, "Location40228", "'newRoot' expression must evaluate to an object")).ToList(),
                 "$group" => Group(docs, arg.AsBsonDocument, vars),
                 "$sort" => Sort(docs, arg.AsBsonDocument),
                 "$skip" => docs.Skip(arg.ToInt32()).ToList(),
                 "$limit" => docs.Take(arg.ToInt32()).ToList(),
-                "$count" => docs.Count == 0 ? [] : [new BsonDocument(arg.AsString, docs.Count)],
                 "$unwind" => Unwind(docs, arg),
-                "$sortByCount" => Sort(Group(docs, new BsonDocument { { "_id", arg }, { "count", new BsonDocument("$sum", 1) } }, vars), new BsonDocument("count", -1)),
                 _ => throw new MongoError(40324, "Location40324", $"Unrecognized pipeline stage name: '{stage.Name}'"),
             };
         }
         return docs;
     }
-
-    private static BsonDocument Exclusions(BsonValue arg) =>
-        new((arg is BsonArray a ? a.Select(x => x.AsString) : [arg.AsString]).Select(n => new BsonElement(n, 0)));
 
     private static List<BsonDocument> Unwind(List<BsonDocument> docs, BsonValue arg)
     {
@@ -63,18 +54,6 @@ internal static class Pipeline
                 if (indexField is not null) copy[indexField] = BsonNull.Value;
                 result.Add(copy);
             }
-        }
-        return result;
-    }
-
-    private static BsonDocument AddFields(BsonDocument doc, BsonDocument spec, Dictionary<string, BsonValue>? vars)
-    {
-        var result = doc.DeepClone().AsBsonDocument;
-        var ctx = new Expr.Ctx(doc, vars);
-        foreach (var el in spec)
-        {
-            var v = Expr.Eval(el.Value, ctx);
-            if (v is null) Values.Remove(result, el.Name); else Values.Set(result, el.Name, v);
         }
         return result;
     }
@@ -143,16 +122,10 @@ internal static class Pipeline
             foreach (var acc in spec.Where(e => e.Name != "_id"))
             {
                 var a = acc.Value.AsBsonDocument.GetElement(0);
-                var vals = members.Select(d => a.Name == "$count" ? 1 : Expr.Eval(a.Value, new Expr.Ctx(d, vars))).ToList();
                 r[acc.Name] = a.Name switch
                 {
-                    "$sum" or "$avg" or "$min" or "$max" => Expr.Accumulate(a.Name, vals),
+                    "$sum" => Expr.Sum(members.Select(d => Expr.Eval(a.Value, new Expr.Ctx(d, vars)))),
                     "$count" => members.Count,
-                    "$first" => vals.Count > 0 ? vals[0] ?? BsonNull.Value : BsonNull.Value,
-                    "$last" => vals.Count > 0 ? vals[^1] ?? BsonNull.Value : BsonNull.Value,
-                    "$push" => new BsonArray(vals.Where(v => v is not null)),
-                    "$addToSet" => new BsonArray(vals.Where(v => v is not null).DistinctBy(Values.Key)),
-                    "$mergeObjects" => vals.OfType<BsonDocument>().Aggregate(new BsonDocument(), (m, d) => m.Merge(d, true)),
                     _ => throw new MongoError(15952, "Location15952", $"unknown group operator '{a.Name}'"),
                 };
             }

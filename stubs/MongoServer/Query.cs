@@ -15,9 +15,7 @@ internal static class Query
             {
                 "$and" => e.Value.AsBsonArray.All(f => Matches(doc, f.AsBsonDocument, vars)),
                 "$or" => e.Value.AsBsonArray.Any(f => Matches(doc, f.AsBsonDocument, vars)),
-                "$nor" => !e.Value.AsBsonArray.Any(f => Matches(doc, f.AsBsonDocument, vars)),
                 "$expr" => Values.IsTrue(Expr.Eval(e.Value, new Expr.Ctx(doc, vars))),
-                "$comment" => true,
                 _ when e.Name.StartsWith('$') => throw MongoError.BadValue($"unknown top level operator: {e.Name}"),
                 _ => MatchField(doc, e.Name, e.Value),
             };
@@ -64,11 +62,7 @@ internal static class Query
             case "$lt": return Any(values, v => Cmp(v, arg) is < 0);
             case "$lte": return Any(values, v => Cmp(v, arg) is <= 0);
             case "$in": return arg.AsBsonArray.Any(x => MatchEq(values, x));
-            case "$nin": return !arg.AsBsonArray.Any(x => MatchEq(values, x));
-            case "$all": return arg.AsBsonArray.All(x => MatchEq(values, x));
             case "$exists": return values.Any(v => v is not null) == Values.IsTrue(arg);
-            case "$size": return values.Any(v => v is BsonArray a && a.Count == arg.ToInt32());
-            case "$type": return Any(values, v => v is not null && TypeMatches(v, arg));
             case "$regex":
                 string options = ops.TryGetValue("$options", out var o) ? o.AsString : "";
                 if (arg is BsonRegularExpression r) return Any(values, v => RegexMatch(v, r.Pattern, r.Options + options));
@@ -79,7 +73,7 @@ internal static class Query
                     : !MatchEq(values, arg);
             case "$elemMatch":
                 var sub = arg.AsBsonDocument;
-                bool operatorForm = IsOperatorDoc(sub) && sub.GetElement(0).Name is not ("$and" or "$or" or "$nor" or "$expr");
+                bool operatorForm = IsOperatorDoc(sub) && sub.GetElement(0).Name is not ("$and" or "$or" or "$expr");
                 return values.Any(v => v is BsonArray a && a.Any(x => operatorForm
                     ? sub.Where(s => s.Name != "$options").All(s => MatchOp([x], s.Name, s.Value, sub))
                     : x is BsonDocument xd && Matches(xd, sub)));
@@ -93,15 +87,6 @@ internal static class Query
         if (v is null) return arg.IsBsonNull ? 0 : null;
         return Values.SameBracket(v, arg) ? Values.Compare(v, arg) : null;
     }
-
-    private static bool TypeMatches(BsonValue v, BsonValue t) => t.IsString
-        ? t.AsString switch
-        {
-            "number" => v.IsNumeric, "string" => v.IsString, "object" => v.IsBsonDocument, "array" => v.IsBsonArray,
-            "bool" => v.IsBoolean, "date" => v.IsValidDateTime, "null" => v.IsBsonNull, "objectId" => v.IsObjectId,
-            "int" => v.IsInt32, "long" => v.IsInt64, "double" => v.IsDouble, "decimal" => v.IsDecimal128, _ => false,
-        }
-        : (int)v.BsonType == t.ToInt32();
 
     public static bool RegexMatch(BsonValue? v, string pattern, string options) =>
         v is not null && (v.IsString || v.IsBsonSymbol) && MakeRegex(pattern, options).IsMatch(v.ToString()!);

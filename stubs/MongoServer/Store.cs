@@ -55,12 +55,6 @@ internal sealed class Store
         return c!;
     }
 
-    public bool Drop(string db, string name) => _dbs.TryGetValue(db, out var colls) && colls.Remove(name);
-    public void DropDatabase(string db) => _dbs.Remove(db);
-    public IEnumerable<string> Databases => _dbs.Keys;
-    public IEnumerable<(string Name, Collection Coll)> Collections(string db) =>
-        _dbs.TryGetValue(db, out var colls) ? colls.Select(kv => (kv.Key, kv.Value)) : [];
-
     /// <summary>Builds a cursor reply; documents past the first batch stay in an open cursor for getMore.</summary>
     public BsonDocument CursorReply(string ns, List<BsonDocument> docs, int? batchSize, bool singleBatch = false)
     {

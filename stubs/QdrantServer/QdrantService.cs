@@ -23,9 +23,6 @@ internal sealed class QdrantService
 	private readonly Dictionary<string, Collection> _collections = [];
 	private ulong _operationId;
 
-	public HealthCheckReply HealthCheck(HealthCheckRequest _) =>
-		new() { Title = "qdrant stand-in", Version = "1.20.0" };
-
 	public CollectionExistsResponse CollectionExists(CollectionExistsRequest r)
 	{
 		lock (_lock) return new() { Result = new() { Exists = _collections.ContainsKey(r.CollectionName) } };
@@ -36,7 +33,7 @@ internal sealed class QdrantService
 		var p = r.VectorsConfig?.Params ?? throw Invalid("Only a single unnamed dense vector config (VectorParams) is supported");
 		if (string.IsNullOrEmpty(r.CollectionName)) throw Invalid("Collection name must not be empty");
 		if (p.Size == 0) throw Invalid("Vector size must be greater than 0");
-		if (p.Distance is not (Distance.Cosine or Distance.Dot or Distance.Euclid or Distance.Manhattan)) throw Invalid($"Unsupported distance {p.Distance}");
+		if (p.Distance is not (Distance.Cosine or Distance.Dot or Distance.Euclid)) throw Invalid($"Unsupported distance {p.Distance}");
 		lock (_lock)
 		{
 			if (!_collections.TryAdd(r.CollectionName, new Collection(p.Size, p.Distance)))
@@ -81,10 +78,8 @@ internal sealed class QdrantService
 			if (!string.IsNullOrEmpty(r.VectorName)) throw Invalid($"Not existing vector name error: {r.VectorName}");
 			if (r.Limit == 0) throw Invalid("Validation error: limit must be 1 or larger");
 			var query = CheckSize(c, r.Vector.ToArray());
-			var isDistance = c.Distance is Distance.Euclid or Distance.Manhattan; // smaller is better
+			var isDistance = c.Distance == Distance.Euclid; // smaller is better
 			var scored = c.Points.Values.Where(p => Matches(r.Filter, p, c)).Select(p => (Point: p, Score: Score(c.Distance, query, p.Vector)));
-			if (r.HasScoreThreshold)
-				scored = scored.Where(s => isDistance ? s.Score <= r.ScoreThreshold : s.Score >= r.ScoreThreshold);
 			scored = isDistance ? scored.OrderBy(s => s.Score) : scored.OrderByDescending(s => s.Score);
 			var response = new SearchResponse();
 			foreach (var (p, score) in scored.Skip((int)Math.Min(r.Offset, int.MaxValue)).Take((int)Math.Min(r.Limit, int.MaxValue)))
@@ -103,12 +98,8 @@ internal sealed class QdrantService
 		lock (_lock)
 		{
 			var c = Get(r.CollectionName);
-			var keys = r.Points?.PointsSelectorOneOfCase switch
-			{
-				PointsSelector.PointsSelectorOneOfOneofCase.Points => r.Points.Points.Ids.Select(IdKey).ToList(),
-				PointsSelector.PointsSelectorOneOfOneofCase.Filter => c.Points.Where(kv => Matches(r.Points.Filter, kv.Value, c)).Select(kv => kv.Key).ToList(),
-				_ => throw Invalid("Points selector (ids or filter) is required"),
-			};
+			var filter = r.Points?.Filter ?? throw Invalid("A points filter is required by the stand-in");
+			var keys = c.Points.Where(kv => Matches(filter, kv.Value, c)).Select(kv => kv.Key).ToList();
 			foreach (var key in keys) c.Points.Remove(key);
 			return Result(r.Wait, ++_operationId);
 		}
@@ -150,21 +141,19 @@ internal sealed class QdrantService
 
 	private static float Score(Distance distance, float[] a, float[] b)
 	{
-		double dot = 0, na = 0, nb = 0, squares = 0, absolute = 0;
+		double dot = 0, na = 0, nb = 0, squares = 0;
 		for (var i = 0; i < a.Length; i++)
 		{
 			dot += a[i] * (double)b[i];
 			na += a[i] * (double)a[i];
 			nb += b[i] * (double)b[i];
 			squares += (a[i] - (double)b[i]) * (a[i] - (double)b[i]);
-			absolute += Math.Abs(a[i] - (double)b[i]);
 		}
 		return (float)(distance switch
 		{
 			Distance.Cosine => na == 0 || nb == 0 ? 0 : dot / Math.Sqrt(na * nb),
 			Distance.Dot => dot,
-			Distance.Euclid => Math.Sqrt(squares),
-			_ => absolute,
+			_ => Math.Sqrt(squares),
 		});
 	}
 
@@ -172,20 +161,16 @@ internal sealed class QdrantService
 	{
 		WithPayloadSelector.SelectorOptionsOneofCase.Enable => s.Enable,
 		WithPayloadSelector.SelectorOptionsOneofCase.Include => s.Include.Fields.Contains(key),
-		WithPayloadSelector.SelectorOptionsOneofCase.Exclude => !s.Exclude.Fields.Contains(key),
 		_ => false, // Qdrant's search returns no payload unless asked
 	};
 
 	private static bool Matches(Filter? f, StoredPoint p, Collection c) => f is null
-		|| f.Must.All(x => Check(x, p, c)) && !f.MustNot.Any(x => Check(x, p, c)) && (f.Should.Count == 0 || f.Should.Any(x => Check(x, p, c)));
+		|| (f.MustNot.Count == 0 && f.Should.Count == 0 ? f.Must.All(x => Check(x, p, c))
+			: throw Invalid("Only `must` filters are supported by the stand-in"));
 
-	private static bool Check(Condition condition, StoredPoint p, Collection c) => condition.ConditionOneOfCase switch
-	{
-		Condition.ConditionOneOfOneofCase.Field => CheckField(condition.Field, p, c),
-		Condition.ConditionOneOfOneofCase.Filter => Matches(condition.Filter, p, c),
-		Condition.ConditionOneOfOneofCase.HasId => condition.HasId.HasId.Any(id => IdKey(id) == IdKey(p.Id)),
-		_ => throw Invalid($"Condition {condition.ConditionOneOfCase} is not supported by the stand-in"),
-	};
+	private static bool Check(Condition condition, StoredPoint p, Collection c) =>
+		condition.ConditionOneOfCase == Condition.ConditionOneOfOneofCase.Field ? CheckField(condition.Field, p, c)
+			: throw Invalid($"Condition {condition.ConditionOneOfCase} is not supported by the stand-in");
 
 	private static bool CheckField(FieldCondition f, StoredPoint p, Collection c)
 	{
@@ -199,9 +184,6 @@ internal sealed class QdrantService
 
 	private static bool MatchValue(Match m, Value v, bool textIndexed) => m.MatchValueCase switch
 	{
-		Match.MatchValueOneofCase.Keyword => v.KindCase == Value.KindOneofCase.StringValue && v.StringValue == m.Keyword,
-		Match.MatchValueOneofCase.Integer => v.KindCase == Value.KindOneofCase.IntegerValue && v.IntegerValue == m.Integer,
-		Match.MatchValueOneofCase.Boolean => v.KindCase == Value.KindOneofCase.BoolValue && v.BoolValue == m.Boolean,
 		// With a full-text index Qdrant matches when every query token is among the value's tokens
 		// (word tokenizer, lower-cased); without one it is a plain substring match.
 		Match.MatchValueOneofCase.Text => v.KindCase == Value.KindOneofCase.StringValue

@@ -61,7 +61,6 @@ public sealed class QdrantStandInServer : IAsyncDisposable, IDisposable
 	{
 		public void OnServiceMethodDiscovery(ServiceMethodProviderContext<QdrantService> c)
 		{
-			Add<HealthCheckRequest, HealthCheckReply>(c, "qdrant.Qdrant", "HealthCheck", (s, r) => s.HealthCheck(r));
 			Add<CollectionExistsRequest, CollectionExistsResponse>(c, "qdrant.Collections", "CollectionExists", (s, r) => s.CollectionExists(r));
 			Add<CreateCollection, CollectionOperationResponse>(c, "qdrant.Collections", "Create", (s, r) => s.Create(r));
 			Add<DeleteCollection, CollectionOperationResponse>(c, "qdrant.Collections", "Delete", (s, r) => s.Delete(r));

@@ -22,8 +22,11 @@ namespace SeldeLia.DevKit.AIChatBot.Services.Bots;
 /// Application-facing facade: every member forwards to the request dispatcher as a command or query
 /// and returns its Result unchanged, so validation and failures come from the handlers.
 /// </summary>
-internal class BotService(IRequestDispatcher requestDispatcher) : ApplicationService(requestDispatcher), IBotService
+internal class BotService : ApplicationService, IBotService
 {
+    public BotService(IRequestDispatcher requestDispatcher)
+        : base(requestDispatcher) { }
+
     public Task<Result<GetBotDto>> GetWidgetBot()
         => _requestDispatcher.SendQuery(new GetWidgetBotRequest());
 

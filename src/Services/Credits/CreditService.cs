@@ -16,9 +16,11 @@ namespace SeldeLia.DevKit.AIChatBot.Services.Credits;
 /// Application-facing facade: every member forwards to the request dispatcher as a command or query
 /// and returns its Result unchanged, so validation and failures come from the handlers.
 /// </summary>
-internal class CreditService(IRequestDispatcher requestDispatcher)
-    : ApplicationService(requestDispatcher), ICreditService, IInternalCreditService
+internal class CreditService : ApplicationService, ICreditService, IInternalCreditService
 {
+    public CreditService(IRequestDispatcher requestDispatcher)
+        : base(requestDispatcher) { }
+
     public Task<Result<GetCreditDto>> GetCredit(string id)
         => _requestDispatcher.SendQuery(new GetCreditRequest(id));
 
