@@ -63,6 +63,19 @@ public class CreditJobTests(ModuleFixture fixture)
         Assert.Equal("The UserId field is required.", Assert.Single((await internalCredits.PurchaseCredit(null!, "", "", "plan", 1m, null)).Errors));
     }
 
+    [Fact]
+    public async Task What_was_spent_from_an_expired_purchase_is_not_charged_again()
+    {
+        var user = ModuleFixture.Unique("user");
+        var repository = fixture.Get<ICreditRepository>();
+        await repository.AddAsync(ModuleFixture.MadeAt(Credit.PurchaseCredit(user, "", "plan-1", 10m, DateTime.UtcNow.AddDays(-1), "order-1"), DateTime.UtcNow.AddDays(-11)));
+        await repository.AddAsync(ModuleFixture.MadeAt(Credit.UseCredit("bot-a", user, "chat", "m1", 8m, TokenType.Input, 10, 0, 0, 0), DateTime.UtcNow.AddDays(-5)));
+        Assert.True((await fixture.Get<IInternalCreditService>().PurchaseCredit(user, "", "order-2", "plan-1", 10m, null)).IsSuccess);
+
+        Assert.Equal(10m, (await Credits.GetUserCreditsAmount(user)).Value);
+        Assert.Equal(10m, (await Credits.GetUserCreditsGroupedByBots(user)).Value.Sum(g => g.Amount));
+    }
+
     [Theory]
     [InlineData(1234, TokenType.Input, 1.24)]
     [InlineData(1, TokenType.Output, 0.01)]

@@ -20,10 +20,11 @@ public interface ICreditRepository : IBaseAggregateRepository<Credit>
     Task<decimal> GetUserCreditsAmount(string userId);
 
     /// <summary>
-    /// The user's credit records that count toward the balance: purchases whose expiry has passed are
-    /// left out.
+    /// The user's balance by bot id, purchases and free grants under the empty id. Each usage is covered
+    /// by the credits valid when it was recorded, those that expire first, first; what an expired purchase
+    /// has left then no longer counts, and usage that nothing covered still does.
     /// </summary>
-    Task<IEnumerable<Credit>> GetUserCredits(string userId);
+    Task<Dictionary<string, decimal>> GetUserCreditsByBot(string userId);
 
     Task<Credit?> GetByMessageId(string id);
 

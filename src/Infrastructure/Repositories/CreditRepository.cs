@@ -32,21 +32,45 @@ internal class CreditRepository(AIChatBotDbContext dbContext)
         => await _credits.CountDocumentsAsync(GetFilter(term, transactionType, fromDateTime, toDateTime));
 
     /// <summary>
-    /// Purchases and free grants add, usages subtract; purchases whose expiry has passed do not count.
+    /// Purchases and free grants add, usages subtract; what expired purchases had left unspent does not count.
     /// </summary>
     public async Task<decimal> GetUserCreditsAmount(string userId)
-        => (await GetUserCredits(userId)).Sum(c => c.TransactionType == CreditTransactionType.Usage ? -c.Amount : c.Amount);
+        => (await GetUserCreditsByBot(userId)).Values.Sum();
 
-    public async Task<IEnumerable<Credit>> GetUserCredits(string userId)
+    public async Task<Dictionary<string, decimal>> GetUserCreditsByBot(string userId)
     {
-        var builder = Builders<Credit>.Filter;
-        var notExpired = builder.Or(
-            builder.Ne(c => c.TransactionType, CreditTransactionType.Purchase),
-            builder.Eq(c => c.Purchase.ExpireDateTime, null),
-            builder.Gt(c => c.Purchase.ExpireDateTime!.DateTime, DateTime.UtcNow));
+        var credits = (await _credits.Find(c => c.UserId == userId).ToListAsync()).OrderBy(c => c.CreationTime.DateTime).ToList();
 
-        return await _credits.Find(builder.Eq(c => c.UserId, userId) & notExpired).ToListAsync();
+        // Each usage spends, in the order of their expiry, the purchases and grants valid when it was recorded.
+        var unspent = new Dictionary<Credit, decimal>();
+        foreach (var credit in credits)
+        {
+            if (credit.TransactionType != CreditTransactionType.Usage)
+            {
+                unspent[credit] = credit.Amount;
+                continue;
+            }
+
+            var uncovered = credit.Amount;
+            foreach (var cover in unspent.Keys.Where(c => IsValidAt(c, credit.CreationTime.DateTime)).OrderBy(c => c.Purchase.ExpireDateTime?.DateTime ?? DateTime.MaxValue).ToList())
+            {
+                var spent = Math.Min(uncovered, unspent[cover]);
+                unspent[cover] -= spent;
+                uncovered -= spent;
+            }
+        }
+
+        var byBot = credits.GroupBy(c => c.BotId ?? string.Empty)
+            .ToDictionary(g => g.Key, g => g.Sum(c => c.TransactionType == CreditTransactionType.Usage ? -c.Amount : c.Amount));
+        var expired = unspent.Where(u => !IsValidAt(u.Key, DateTime.UtcNow)).Sum(u => u.Value);
+        if (expired > 0)
+            byBot[string.Empty] -= expired;
+
+        return byBot;
     }
+
+    private static bool IsValidAt(Credit credit, DateTime utc)
+        => credit.Purchase.ExpireDateTime is null || credit.Purchase.ExpireDateTime.DateTime > utc;
 
     public async Task<Credit?> GetByMessageId(string id)
         => await _credits.Find(c => c.Usage.MessageId == id).FirstOrDefaultAsync();

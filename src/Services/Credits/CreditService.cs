@@ -21,26 +21,36 @@ internal class CreditService : ApplicationService, ICreditService, IInternalCred
     public CreditService(IRequestDispatcher requestDispatcher)
         : base(requestDispatcher) { }
 
-    public Task<Result<GetCreditDto>> GetCredit(string id)
-        => _requestDispatcher.SendQuery(new GetCreditRequest(id));
+    public async Task<Result<GetCreditDto>> GetCredit(string id)
+    {
+        return await _requestDispatcher.SendQuery(new GetCreditRequest(id));
+    }
 
-    public Task<Result<IEnumerable<GetUserCreditDto>>> GetUserCreditsGroupedByBots(string userId)
-        => _requestDispatcher.SendQuery(new GetUserCreditRequest(userId));
+    public async Task<Result<IEnumerable<GetUserCreditDto>>> GetUserCreditsGroupedByBots(string userId)
+    {
+        return await _requestDispatcher.SendQuery(new GetUserCreditRequest(userId));
+    }
 
     /// <summary>
     /// Paging, sort order and the date range are passed through exactly as given.
     /// </summary>
-    public Task<Result<SearchOutputDto<GetCreditDto>>> SearchCredits(SearchCreditsInputDto input)
-        => _requestDispatcher.SendQuery(new SearchCreditsRequest(input.Term!, input.TransactionType, input.RecordsPerPage,
-            input.PageNumber, input.SortOrder, input.FromDateTime, input.ToDateTime));
+    public async Task<Result<SearchOutputDto<GetCreditDto>>> SearchCredits(SearchCreditsInputDto input)
+    {
+        return await _requestDispatcher.SendQuery(new SearchCreditsRequest(input.Term!, input.TransactionType, input.RecordsPerPage, input.PageNumber, input.SortOrder, input.FromDateTime, input.ToDateTime));
+    }
 
-    public Task<Result<decimal>> GetUserCreditsAmount(string userId)
-        => _requestDispatcher.SendQuery(new GetUserCreditsAmountRequest(userId));
+    public async Task<Result<decimal>> GetUserCreditsAmount(string userId)
+    {
+        return await _requestDispatcher.SendQuery(new GetUserCreditsAmountRequest(userId));
+    }
 
-    public Task<Result<CommandResult>> UseCredit(string messageId, string chatId, string botId, string userId, int messageTokens, int promptTokens, int historyTokens, int embeddingTokens, TokenType tokenType)
-        => _requestDispatcher.SendCommand(new UseCreditRequest(messageId, chatId, botId, userId, messageTokens, promptTokens,
-            historyTokens, embeddingTokens, tokenType));
+    public async Task<Result<CommandResult>> UseCredit(string messageId, string chatId, string botId, string userId, int messageTokens, int promptTokens, int historyTokens, int embeddingTokens, TokenType tokenType)
+    {
+        return await _requestDispatcher.SendCommand(new UseCreditRequest(messageId, chatId, botId, userId, messageTokens, promptTokens, historyTokens, embeddingTokens, tokenType));
+    }
 
-    public Task<Result<CommandResult>> PurchaseCredit(string userId, string subscriptionId, string orderId, string planId, decimal credits, DateTime? expireUtcDateTime)
-        => _requestDispatcher.SendCommand(new PurchaseCreditRequest(userId, subscriptionId, planId, credits, expireUtcDateTime, orderId));
+    public async Task<Result<CommandResult>> PurchaseCredit(string userId, string subscriptionId, string orderId, string planId, decimal credits, DateTime? expireUtcDateTime)
+    {
+        return await _requestDispatcher.SendCommand(new PurchaseCreditRequest(userId, subscriptionId, planId, credits, expireUtcDateTime, orderId));
+    }
 }

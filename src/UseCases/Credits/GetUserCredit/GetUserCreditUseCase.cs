@@ -3,8 +3,9 @@ using SeldeLia.DevKit.Contracts.Services;
 namespace SeldeLia.DevKit.AIChatBot.UseCases.Credits.GetUserCredit;
 
 /// <summary>
-/// A user's credits grouped by bot: purchases and free grants, which carry no bot, add up in one
-/// group, and each bot's usage is subtracted in its own, so the groups sum to the balance.
+/// A user's credits grouped by bot: purchases and free grants, which carry no bot, less what expired
+/// unspent, add up in one group, and each bot's usage is subtracted in its own, so the groups sum to
+/// the balance.
 /// </summary>
 internal class GetUserCreditUseCase(
     IMapper mapper,
@@ -21,20 +22,20 @@ internal class GetUserCreditUseCase(
 
     public async Task<IEnumerable<GetUserCreditDto>> Handle(GetUserCreditRequest request, CancellationToken cancellationToken)
     {
-        var credits = await _creditRepository.GetUserCredits(request.UserId);
+        var credits = await _creditRepository.GetUserCreditsByBot(request.UserId);
         var userEmail = await _userAccessorService.GetEmailByUserIdIfExists(request.UserId);
 
         var userCredits = new List<GetUserCreditDto>();
-        foreach (var group in credits.GroupBy(c => c.BotId ?? string.Empty))
+        foreach (var (botId, amount) in credits)
         {
-            var bot = group.Key.IsNullOrEmptyOrWhiteSpace() ? null : await _botRepository.GetByIdAsync(group.Key);
+            var bot = botId.IsNullOrEmptyOrWhiteSpace() ? null : await _botRepository.GetByIdAsync(botId);
             userCredits.Add(new GetUserCreditDto
             {
-                BotId = group.Key,
+                BotId = botId,
                 BotDisplayName = bot?.DisplayName ?? string.Empty,
                 UserId = request.UserId,
                 UserEmail = userEmail,
-                Amount = group.Sum(c => c.TransactionType == CreditTransactionType.Usage ? -c.Amount : c.Amount)
+                Amount = amount
             });
         }
 
