@@ -73,7 +73,7 @@ internal class SendAndReceiveImageMessage(IGeminiService geminiService,
                 return;
             }
 
-            AddMessagesContexts(request, bot, null, cancellationToken);
+            await AddMessagesContexts(request, bot, null, cancellationToken);
 
             // This is null when no image attachment could be read, so generation falls back to
             // prompt-only.
@@ -120,12 +120,12 @@ internal class SendAndReceiveImageMessage(IGeminiService geminiService,
                 generatedImagesBase64 = geminiResponse.Base64Attachments.ToList();
             }
 
-            PublishUserMessageSent(request, bot, generatedImagesBase64, cancellationToken);
+            await PublishUserMessageSent(request, bot, generatedImagesBase64, cancellationToken);
             // A null model text is stored as an empty string, so the saved content and its token
             // count always have a string.
             await AddBotMessage(request, geminiResponse.Text ?? string.Empty, generatedImagesBase64, cancellationToken);
 
-            _requestDispatcher.PublishEvent(
+            await _requestDispatcher.PublishEvent(
                 new BotStreamContentCompleted(
                     request.ChatId,
                     request.BotId,

@@ -109,15 +109,12 @@ internal class SendMessage : INotificationHandler<MessageAdded>
                     if (!userMessageSent) // publish user message sent only once when response tokens are available
                     {
                         await AddMessagesContexts(request, bot, embeddingMessages, cancellationToken);
-                        // This call is not awaited, so its token counting and publishing can still
-                        // be running while the stream continues.
-                        PublishUserMessageSent(request, bot, chatHistoryMessages, embeddingMessages, cancellationToken);
+                        await PublishUserMessageSent(request, bot, chatHistoryMessages, embeddingMessages, cancellationToken);
                         userMessageSent = true;
                     }
 
-                    // Empty or whitespace-only chunks are neither added to the full text nor
-                    // published.
-                    if (botMessage is not null && !botMessage.Content.IsNullOrEmptyOrWhiteSpace())
+                    // Empty chunks are neither added to the full text nor published.
+                    if (botMessage is not null && !string.IsNullOrEmpty(botMessage.Content))
                     {
                         fullBotMessageContent += botMessage.Content;
 
@@ -129,8 +126,7 @@ internal class SendMessage : INotificationHandler<MessageAdded>
                     }
                 }
 
-                // This publish is not awaited.
-                _requestDispatcher.PublishEvent(new BotStreamContentCompleted(request.ChatId, request.BotId, request.UserId, fullBotMessageContent, request.MessageId, request.Metadata), cancellationToken);
+                await _requestDispatcher.PublishEvent(new BotStreamContentCompleted(request.ChatId, request.BotId, request.UserId, fullBotMessageContent, request.MessageId, request.Metadata), cancellationToken);
             }
             catch (OperationCanceledException)
             {
@@ -147,9 +143,9 @@ internal class SendMessage : INotificationHandler<MessageAdded>
 
             // This runs after both normal completion and cancellation, so a cancelled reply is
             // saved with its partial text, or as an empty string if cancelled before any content
-            // arrived. The call is not awaited, so a failure inside it does not reach the catch
-            // below.
-            AddBotMessage(request, fullBotMessageContent, cancellationToken);
+            // arrived. CancellationToken.None is passed so that a cancelled reply is still saved
+            // and charged.
+            await AddBotMessage(request, fullBotMessageContent, CancellationToken.None);
 
             LogSuccessfulMessage(request, bot);
         }

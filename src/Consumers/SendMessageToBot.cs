@@ -103,15 +103,13 @@ internal class SendMessageToBot : INotificationHandler<MessageAdded>
                     // arrives, so a provider that fails before streaming records nothing.
                     if (!userMessageSent)
                     {
-                        // Neither call is awaited; their failures are not caught by the
-                        // surrounding handlers.
-                        AddMessagesContexts(request, bot, embeddingMessages, cancellationToken);
-                        PublishUserMessageSent(request, bot, chatHistoryMessages, embeddingMessages, cancellationToken);
+                        await AddMessagesContexts(request, bot, embeddingMessages, cancellationToken);
+                        await PublishUserMessageSent(request, bot, chatHistoryMessages, embeddingMessages, cancellationToken);
                         userMessageSent = true;
                     }
 
-                    // Whitespace-only chunks are neither appended nor published.
-                    if (update is not null && !update.Content.IsNullOrEmptyOrWhiteSpace())
+                    // Empty chunks are neither appended nor published.
+                    if (update is not null && !string.IsNullOrEmpty(update.Content))
                     {
                         fullBotMessageContent += update.Content;
 
@@ -123,7 +121,7 @@ internal class SendMessageToBot : INotificationHandler<MessageAdded>
                     }
                 }
 
-                _requestDispatcher.PublishEvent(new BotStreamContentCompleted(request.ChatId, request.BotId, request.UserId, fullBotMessageContent), cancellationToken);
+                await _requestDispatcher.PublishEvent(new BotStreamContentCompleted(request.ChatId, request.BotId, request.UserId, fullBotMessageContent), cancellationToken);
             }
             catch (OperationCanceledException)
             {
@@ -139,8 +137,8 @@ internal class SendMessageToBot : INotificationHandler<MessageAdded>
             }
 
             // Runs after a cancel as well, so a partial reply (possibly empty) is still saved and
-            // billed.
-            AddBotMessage(request, fullBotMessageContent, cancellationToken);
+            // billed; no token is passed, as the original one may already be cancelled.
+            await AddBotMessage(request, fullBotMessageContent, CancellationToken.None);
 
             LogSuccessfulMessage(request, bot);
         }

@@ -50,7 +50,8 @@ internal static class OllamaStandIn
         }
 
         ctx.Response.ContentType = "application/x-ndjson";
-        foreach (Match word in Regex.Matches(reply, @"\S+\s*"))
+        // One token a chunk, as a model streams: words with their leading spaces, line breaks on their own.
+        foreach (Match word in Regex.Matches(reply, @"\s*\n|\s+$|[^\S\n]*\S+"))
             await WriteLine(ctx, Chunk(word.Value, false));
         await WriteLine(ctx, Final(""));
     }

@@ -31,7 +31,7 @@ public class BotJobTests(ModuleFixture fixture)
         var stored = (await Bots.GetBot(id)).Value;
         Assert.Equal("secret", fixture.Get<IEncryptionService>().DecryptText(stored.LLMParameters.ApiKey));
 
-        // Sending the stored key back keeps it; a new key replaces it.
+        // Sending the stored key back, or no key, keeps it; a new key replaces it.
         var update = new UpdateBotPrimaryInfoDto
         {
             DisplayName = name + " v2", SystemName = name, InputTokensPerCredit = 1000, OutputTokensPerCredit = 500, CreditsPerRequest = 0.5m,
@@ -42,6 +42,9 @@ public class BotJobTests(ModuleFixture fixture)
         var updated = (await Bots.GetBotBySystemName(name)).Value;
         Assert.Equal(stored.LLMParameters.ApiKey, updated.LLMParameters.ApiKey);
         Assert.Equal((name + " v2", "llama3.2", 0.2f, 20, 0.5m), (updated.DisplayName, updated.LLMParameters.ModelName, updated.LLMParameters.Temperature, updated.LLMParameters.TopK, updated.CreditsPerRequest));
+        update.ApiKey = null;
+        await Bots.UpdatePrimaryInfo(id, update);
+        Assert.Equal(stored.LLMParameters.ApiKey, (await Bots.GetBot(id)).Value.LLMParameters.ApiKey);
         update.ApiKey = "other";
         await Bots.UpdatePrimaryInfo(id, update);
         Assert.Equal("other", fixture.Get<IEncryptionService>().DecryptText((await Bots.GetBot(id)).Value.LLMParameters.ApiKey));

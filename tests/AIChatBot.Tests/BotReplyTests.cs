@@ -40,7 +40,7 @@ public class BotReplyTests(ModuleFixture fixture)
     private async Task<string> CreateChat(string botId, string userId) =>
         (await Chats.CreateChat(new CreateChatDto { BotId = botId, UserId = userId, FirstMessageContent = "Hello", AuthenticationState = UserAuthenticationState.Authenticated })).Value.EntityId;
 
-    private Task<T> Event<T>(Func<T, bool> condition) where T : IDomainEvent => fixture.Host.Events.WaitFor(condition);
+    private IEnumerable<T> Events<T>() => fixture.Host.Events.All.OfType<T>();
 
     [Fact]
     public async Task A_text_bot_streams_its_reply_which_is_saved_and_charged()
@@ -51,25 +51,27 @@ public class BotReplyTests(ModuleFixture fixture)
         await Bots.CreatePrompt(new CreatePromptDto { BotId = botId, Content = "Be brief.", Title = "Brief", SystemName = "Brief", Order = 1, Type = PromptType.System, Status = PromptStatus.Active });
         var chatId = await CreateChat(botId, user);
 
-        var sent = await Chats.SendUserMessage(new SendMessageDto { ChatId = chatId, Content = "Where is the lighthouse?" });
+        var sent = await Chats.SendUserMessage(new SendMessageDto { ChatId = chatId, Content = "Where is the lighthouse?\n\nOn the cape?" });
         Assert.True(sent.IsSuccess, string.Join(" ", sent.Errors));
 
-        var completed = await Event<BotStreamContentCompleted>(e => e.ChatId == chatId);
-        Assert.Equal("You said: \"Where is the lighthouse?\". I received 1 system prompt(s) and 0 context passage(s).", completed.Content);
-        var chunks = fixture.Host.Events.All.OfType<BotStreamContentReceived>().Where(e => e.ChatId == chatId).ToList();
-        Assert.True(chunks.Count > 5);
+        // By the time the message is answered, the reply has been streamed, saved and charged; the
+        // line breaks the model streams as chunks of their own stay in it.
+        var completed = Events<BotStreamContentCompleted>().Single(e => e.ChatId == chatId);
+        Assert.Equal("You said: \"Where is the lighthouse?\n\nOn the cape?\". I received 1 system prompt(s) and 0 context passage(s).", completed.Content);
+        var chunks = Events<BotStreamContentReceived>().Where(e => e.ChatId == chatId).ToList();
+        Assert.Contains(chunks, c => c.Content == "\n\n");
         Assert.Equal(completed.Content, chunks[^1].FullContent);
 
-        var botMessage = await Event<BotMessageReceived>(e => e.ChatId == chatId);
-        await Event<CreditUsed>(_ => fixture.Host.Events.All.OfType<CreditUsed>().Count(c => c.UserId == user) == 2);
+        var botMessage = Events<BotMessageReceived>().Single(e => e.ChatId == chatId);
+        Assert.Equal(2, Events<CreditUsed>().Count(c => c.UserId == user));
         var messages = (await Chats.GetChatMessages(chatId, user)).Value.ToList();
-        Assert.Equal([(MessageSender.User, "Where is the lighthouse?"), (MessageSender.Bot, completed.Content)], messages.Select(m => (m.Sender, m.Content)));
+        Assert.Equal([(MessageSender.User, "Where is the lighthouse?\n\nOn the cape?"), (MessageSender.Bot, completed.Content)], messages.Select(m => (m.Sender, m.Content)));
         Assert.Equal(["Be brief."], messages[0].Prompts);
 
-        // Input: 8 message and prompt tokens at 100 a credit, rounded up; output: 24 tokens at 10 a credit.
+        // Input: 12 message and prompt tokens at 100 a credit, rounded up; output: 28 tokens at 10 a credit.
         var details = (await Chats.GetChatDetails(chatId)).Value;
-        Assert.Equal((8, 24, 0.08m + 2.4m), (details.TotalInputTokens, details.TotalOutputTokens, details.TotalCredits));
-        Assert.Equal(10m - 2.48m, (await fixture.Get<ICreditService>().GetUserCreditsAmount(user)).Value);
+        Assert.Equal((12, 28, 0.12m + 2.8m), (details.TotalInputTokens, details.TotalOutputTokens, details.TotalCredits));
+        Assert.Equal(10m - 2.92m, (await fixture.Get<ICreditService>().GetUserCreditsAmount(user)).Value);
         Assert.Equal(botMessage.MessageId, messages[1].Id);
     }
 
@@ -83,8 +85,9 @@ public class BotReplyTests(ModuleFixture fixture)
 
         Assert.True((await Chats.SendUserMessage(new SendMessageDto { ChatId = chatId, Content = "A lighthouse at dusk" })).IsSuccess);
 
-        var reply = await Event<BotMessageReceived>(e => e.ChatId == chatId);
-        await Event<CreditUsed>(_ => fixture.Host.Events.All.OfType<CreditUsed>().Count(c => c.UserId == user) == 2);
+        var reply = Events<BotMessageReceived>().Single(e => e.ChatId == chatId);
+        Assert.Single(Events<BotStreamContentCompleted>(), e => e.ChatId == chatId);
+        Assert.Equal(2, Events<CreditUsed>().Count(c => c.UserId == user));
         var image = (await Chats.GetChatMessages(chatId, user)).Value.Single(m => m.Id == reply.MessageId).Attachments.Single();
         Assert.Equal(SeldeLia.DevKit.Contracts.Models.FileType.Image, image.FileType);
         var png = Convert.FromBase64String(await fixture.Get<SeldeLia.DevKit.Application.Services.IFileService>().GetBase64FromFileUrl(image.FileUrl));

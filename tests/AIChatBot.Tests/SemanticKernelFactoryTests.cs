@@ -21,7 +21,7 @@ public class SemanticKernelFactoryTests(ModuleFixture fixture)
                              maxOutputTokens: 64, temperature: 0.5f, topP: 0.9f, topK: 7);
 
     [Fact]
-    public void The_history_holds_active_prompts_by_order_then_past_messages_oldest_first_then_the_message_and_its_context()
+    public void The_history_holds_active_prompts_by_order_then_past_messages_oldest_first_then_the_context_and_the_message()
     {
         var culture = fixture.Get<ICulture>();
         Prompt Prompt(string content, PromptType type, int order, PromptStatus status = PromptStatus.Active) =>
@@ -35,7 +35,7 @@ public class SemanticKernelFactoryTests(ModuleFixture fixture)
             culture, [newer, older], ["passage"]);
 
         Assert.Equal([(AuthorRole.Assistant, "welcome"), (AuthorRole.System, "rules"), (AuthorRole.User, "question"), (AuthorRole.Assistant, "answer"),
-                      (AuthorRole.User, "now"), (AuthorRole.Assistant, "Retrieved Context: passage")],
+                      (AuthorRole.Assistant, "Retrieved Context: passage"), (AuthorRole.User, "now")],
                      history.Select(m => (m.Role, m.Content!)));
     }
 

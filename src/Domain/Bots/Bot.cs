@@ -116,10 +116,10 @@ public sealed class Bot : AggregateRoot
         CreditsPerRequest = creditsPerRequest;
 
         // The stored key is already encrypted, so this compares ciphertext with the incoming plain
-        // key; a caller that echoes back the stored value keeps it unchanged instead of encrypting
-        // it a second time.
+        // key; a caller that echoes back the stored value, or sends no key, keeps it unchanged
+        // instead of encrypting it a second time.
         var newApiKey = LLMParameters.ApiKey;
-        if (newApiKey != apiKey)
+        if (apiKey is not null && newApiKey != apiKey)
         {
             newApiKey = encryptionService.EncryptText(apiKey);
         }

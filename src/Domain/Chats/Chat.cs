@@ -152,11 +152,13 @@ public sealed class Chat : AggregateRoot
     public IEnumerable<Message> GetHistoryForMessage(string messageId)
     {
         var message = GetMessage(messageId);
+        if (message is null)
+            return Enumerable.Empty<Message>();
 
         // Returns only the other messages created at or before the given message, newest first.
-        // The given message itself is left out.
+        // The given message itself is left out; an unknown message has no history.
         return Messages
-            .Where(m => m.Id != message!.Id && m.CreationTime.DateTime <= message.CreationTime.DateTime)
+            .Where(m => m.Id != message.Id && m.CreationTime.DateTime <= message.CreationTime.DateTime)
             .OrderByDescending(m => m.CreationTime.DateTime);
     }
 

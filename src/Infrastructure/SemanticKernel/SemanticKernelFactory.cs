@@ -129,7 +129,7 @@ public class SemanticKernelFactory(IEncryptionService encryptionService)
 
     /// <summary>
     /// Order of messages: active prompts sorted by Order, then past messages oldest first, then the
-    /// new user message, then the retrieved context.
+    /// retrieved context, then the new user message.
     /// </summary>
     public ChatHistory GetChatHistory(
         string userMessage,
@@ -191,18 +191,18 @@ public class SemanticKernelFactory(IEncryptionService encryptionService)
                     break;
             }
         }
-        
-        chatHistory.AddUserMessage(userMessage);
 
         if (embeddingMessages != null && embeddingMessages.Any())
         {
             foreach (var embeddingMessage in embeddingMessages)
             {
-                // Retrieved context comes after the user's latest turn, added as assistant
-                // messages with a fixed label.
+                // Retrieved context comes before the user's latest turn, added as assistant
+                // messages with a fixed label, so the history ends with the question.
                 chatHistory.AddAssistantMessage("Retrieved Context: " + embeddingMessage);
             }
         }
+
+        chatHistory.AddUserMessage(userMessage);
 
         return chatHistory;
     }

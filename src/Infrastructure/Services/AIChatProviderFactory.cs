@@ -119,8 +119,8 @@ public class AIChatProviderFactory : IAIChatProviderFactory
     }
 
     /// <summary>
-    /// Order of the history is prompts, then past messages, then the new user message, then
-    /// retrieved snippets; reordering changes what the model treats as latest.
+    /// Order of the history is prompts, then past messages, then retrieved snippets, then the new
+    /// user message; reordering changes what the model treats as latest.
     /// </summary>
     private ChatHistory GetChatHistory(IEnumerable<Prompt> prompts, string userMessage, IEnumerable<Message> messagesHistory, IEnumerable<string> embeddingMessages)
     {
@@ -172,17 +172,17 @@ public class AIChatProviderFactory : IAIChatProviderFactory
             }
         }
 
-        chatHistory.AddUserMessage($"User: {userMessage}");
-
         if (embeddingMessages != null && embeddingMessages.Any())
         {
             foreach (var embeddingMessage in embeddingMessages)
             {
-                // Snippets are added after the user message as assistant turns, so the model sees
-                // them as the most recent context.
+                // Snippets are added before the user message as assistant turns, so the history
+                // ends with the user's question.
                 chatHistory.AddAssistantMessage($"Retrieved Context: {embeddingMessage}");
             }
         }
+
+        chatHistory.AddUserMessage($"User: {userMessage}");
 
         return chatHistory;
     }

@@ -27,7 +27,7 @@ internal class GetChatsUseCase(IMapper mapper,
         var chat = await _chatRepository.GetByIdAsync(request.ChatId);
         if (chat is null)
         {
-            throw AIChatBotExceptions.BotNotFound(request.ChatId);
+            throw AIChatBotExceptions.ChatNotFound(request.ChatId);
         }
 
         if (_currentUser.IsAuthenticated())

@@ -95,7 +95,7 @@ internal class UseCreditUseCase(ICreditRepository creditRepository,
             request.EmbeddingTokens);
 
         await _creditRepository.AddAsync(credit);
-        PublishDomainEventsAsync(credit.GetDomainEvents());
+        await PublishDomainEventsAsync(credit.GetDomainEvents());
         return CommandResult.Create(string.Empty, credit.Id);
     }
 }

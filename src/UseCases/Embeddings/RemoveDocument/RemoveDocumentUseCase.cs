@@ -30,12 +30,12 @@ internal class RemoveDocumentUseCase(IEmbeddingRepository embeddingRepository, I
         var previousVersion = embedding.Version;
 
         embedding.RemoveDocument(request.DocumentId);
-        // Chunks are found by the collection SystemName plus the document id.
-        _chunkRepository.RemoveChunkByDocumentId(embedding.SystemName, request.DocumentId, cancellationToken);
 
         // Throws if another writer saved the knowledge base after it was read, leaving the stored
-        // record unchanged.
+        // record and its chunks unchanged.
         await _embeddingRepository.ConcurrencySafeUpdateAsync(embedding, previousVersion);
+        // Chunks are found by the collection SystemName plus the document id.
+        await _chunkRepository.RemoveChunkByDocumentId(embedding.SystemName, request.DocumentId, cancellationToken);
 
         PublishDomainEventsAsync(embedding.GetDomainEvents());
 
