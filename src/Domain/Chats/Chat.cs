@@ -153,7 +153,9 @@ public sealed class Chat : AggregateRoot
     {
         var message = GetMessage(messageId);
         if (message is null)
+        {
             return Enumerable.Empty<Message>();
+        }
 
         // Returns only the other messages created at or before the given message, newest first.
         // The given message itself is left out; an unknown message has no history.
