@@ -102,7 +102,7 @@ public class KnowledgeBaseTests(ModuleFixture fixture)
         async Task<string> Ask()
         {
             var sent = (await chats.SendUserMessage(new SendMessageDto { ChatId = chatId, Content = "When is the lighthouse lamp lit?" })).Value.EntityId;
-            return (await fixture.Host.Events.WaitFor<BotStreamContentCompleted>(e => e.UserMessageId == sent)).Content;
+            return fixture.Host.Events.All.OfType<BotStreamContentCompleted>().Single(e => e.UserMessageId == sent).Content;
         }
 
         Assert.Contains("1 context passage(s). Context: The lighthouse lamp on Gull Island", await Ask());

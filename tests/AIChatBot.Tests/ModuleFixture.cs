@@ -33,20 +33,3 @@ public sealed class ModuleFixture : IAsyncLifetime
 
 [CollectionDefinition("Module")]
 public sealed class ModuleCollection : ICollectionFixture<ModuleFixture>;
-
-/// <summary>Waiting for the module's events.</summary>
-public static class EventRecorderExtensions
-{
-    /// <summary>Waits until an event of type T that fits the condition has been published.</summary>
-    public static async Task<T> WaitFor<T>(this EventRecorder events, Func<T, bool>? condition = null, int timeoutSeconds = 30) where T : MediatR.INotification
-    {
-        var deadline = DateTime.UtcNow.AddSeconds(timeoutSeconds);
-        while (DateTime.UtcNow < deadline)
-        {
-            if (events.All.OfType<T>().FirstOrDefault(e => condition?.Invoke(e) ?? true) is { } found)
-                return found;
-            await Task.Delay(50);
-        }
-        throw new TimeoutException($"No {typeof(T).Name} was published within {timeoutSeconds} s.");
-    }
-}
