@@ -11,9 +11,9 @@ using Microsoft.Extensions.Logging;
 
 namespace SeldeLia.DevKit.AIChatBot.UseCases.Chats.GetMessages;
 
-internal class GetChatsUseCase(IMapper mapper,
+internal class GetMessagesUseCase(IMapper mapper,
     IChatRepository chatRepository,
-    ILogger<GetChatsUseCase> logger,
+    ILogger<GetMessagesUseCase> logger,
     ICurrentUser currentUser,
     ISettingRepository settingRepository) : BaseQueryHandler(mapper, logger),
     IRequestHandler<GetMessagesRequest, IEnumerable<GetMessageDto>>

@@ -8,9 +8,9 @@ using Microsoft.Extensions.Logging;
 
 namespace SeldeLia.DevKit.AIChatBot.UseCases.Chats.SearchUserChats;
 
-internal class GetChatsUseCase(IMapper mapper,
+internal class SearchUserChatsUseCase(IMapper mapper,
                         IChatRepository chatRepository,
-                        ILogger<GetChatsUseCase> logger,
+                        ILogger<SearchUserChatsUseCase> logger,
                         ICurrentUser currentUser) : BaseQueryHandler(mapper, logger),
                         IRequestHandler<SearchUserChatsRequest, IEnumerable<GetChatDto>>
 {

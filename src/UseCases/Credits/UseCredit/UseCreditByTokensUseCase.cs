@@ -13,18 +13,18 @@ namespace SeldeLia.DevKit.AIChatBot.UseCases.Credits.UseCredit;
 /// Records one credit-usage entry for a single exchange and returns its id; the bot must exist,
 /// otherwise the handler throws.
 /// </summary>
-internal class UpdateThemeSettingUseCase : BaseCommandHandler
+internal class UseCreditByTokensUseCase : BaseCommandHandler
 {
     private readonly ICreditRepository _creditRepository;
     private readonly IBotRepository _botRepository;
     private readonly ICreditCalculator _creditCalculator;
 
-    public UpdateThemeSettingUseCase(
+    public UseCreditByTokensUseCase(
         ICreditRepository creditRepository,
         IBotRepository botRepository,
         ICreditCalculator creditCalculator,
         IRequestDispatcher requestDispatcher,
-        ILogger<UpdateThemeSettingUseCase> logger)
+        ILogger<UseCreditByTokensUseCase> logger)
         : base(requestDispatcher, logger)
     {
         _creditRepository = creditRepository;
