@@ -118,10 +118,10 @@ public static class Startup
 
     private static void AddAIChatBotSettings(this IServiceCollection services, IConfiguration configuration)
     {
-        var aIChatBotSettings = configuration.GetSection("AIChatBot").Get<AIChatBotSettings>();
+        var settings = configuration.GetSection("AIChatBot").Get<AIChatBotSettings>();
         // Get returns null when the section is absent, so startup fails at this point and not at
         // first use.
-        if (aIChatBotSettings == null)
+        if (settings == null)
         {
             throw new Exception(
                 "The 'AIChatBot' settings section is missing or incorrectly configured in 'appsettings.json'. " +
@@ -130,6 +130,6 @@ public static class Startup
         
         
         // Binding happens once at startup, so later configuration changes are not picked up.
-        services.AddSingleton(aIChatBotSettings);
+        services.AddSingleton(settings);
     }
 }

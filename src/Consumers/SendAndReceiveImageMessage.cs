@@ -255,7 +255,7 @@ internal class SendAndReceiveImageMessage(IGeminiService geminiService,
     {
         _logger.LogError(
             ex,
-            "Failed to send message by user {UserId} to AI model {ModelName} via bot {BotId}. ExeptionMessage = {ExeptionMessage}",
+            "Failed to send message by user {UserId} to AI model {ModelName} via bot {BotId}. ExceptionMessage = {ExceptionMessage}",
             request.UserId,
             bot.LLMParameters.ModelName,
             bot.Id,

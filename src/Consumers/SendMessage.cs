@@ -136,10 +136,6 @@ internal class SendMessage : INotificationHandler<MessageAdded>
                 // and would stop the stop notice from being published.
                 await _requestDispatcher.PublishEvent(new BotStreamContentStopped(request.ChatId, request.BotId, request.UserId, request.MessageId, request.Metadata), CancellationToken.None);
             }
-            catch
-            {
-                throw;
-            }
 
             // This runs after both normal completion and cancellation, so a cancelled reply is
             // saved with its partial text, or as an empty string if cancelled before any content
@@ -181,10 +177,10 @@ internal class SendMessage : INotificationHandler<MessageAdded>
     /// </summary>
     private async Task PublishUserMessageSent(MessageAdded request, Bot bot, List<Message> chatHistoryMessages, IEnumerable<GetEmbeddingContextDto> embeddingMessages, CancellationToken cancellationToken)
     {
-        var prompt = bot.GetLocalizedPrompts(_culture).Sum(p => _tokenCalculator.CalculateTokens(p.Content));
-        var userMessage = chatHistoryMessages.Sum(m => _tokenCalculator.CalculateTokens(m.Content));
-        var embeddingMessage = embeddingMessages.Sum(e => _tokenCalculator.CalculateTokens(e.Content));
-        var message = _tokenCalculator.CalculateTokens(request.Content);
+        var promptTokens = bot.GetLocalizedPrompts(_culture).Sum(p => _tokenCalculator.CalculateTokens(p.Content));
+        var historyTokens = chatHistoryMessages.Sum(m => _tokenCalculator.CalculateTokens(m.Content));
+        var embeddingTokens = embeddingMessages.Sum(e => _tokenCalculator.CalculateTokens(e.Content));
+        var messageTokens = _tokenCalculator.CalculateTokens(request.Content);
 
         await _requestDispatcher.PublishEvent(
             new UserMessageSent(
@@ -192,16 +188,16 @@ internal class SendMessage : INotificationHandler<MessageAdded>
                 request.ChatId,
                 request.BotId,
                 request.UserId,
-                message,
-                prompt,
-                userMessage,
-                embeddingMessage), cancellationToken);
+                messageTokens,
+                promptTokens,
+                historyTokens,
+                embeddingTokens), cancellationToken);
     }
     private async Task PublishBotMessageReceived(MessageAdded request, string botMessageId, string fullBotMessageContent, CancellationToken cancellationToken)
     {
-        var botMessage = _tokenCalculator.CalculateTokens(fullBotMessageContent);
+        var messageTokens = _tokenCalculator.CalculateTokens(fullBotMessageContent);
 
-        await _requestDispatcher.PublishEvent(new BotMessageReceived(botMessageId, request.ChatId, request.BotId, request.UserId, botMessage), cancellationToken);
+        await _requestDispatcher.PublishEvent(new BotMessageReceived(botMessageId, request.ChatId, request.BotId, request.UserId, messageTokens), cancellationToken);
     }
 
     /// <summary>
@@ -267,7 +263,7 @@ internal class SendMessage : INotificationHandler<MessageAdded>
 
     private void LogSuccessfulMessage(MessageAdded request, Bot bot)
     {
-        _logger.LogInformation("Sent message by user {UserId} to AI model {ModelName} via bot {BoId}", request.UserId, bot.LLMParameters.ModelName, bot.Id);
+        _logger.LogInformation("Sent message by user {UserId} to AI model {ModelName} via bot {BotId}", request.UserId, bot.LLMParameters.ModelName, bot.Id);
     }
 
     private void LogCanceledMessage(MessageAdded request, Bot bot)

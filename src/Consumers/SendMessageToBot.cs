@@ -6,7 +6,7 @@ using SeldeLia.DevKit.AIChatBot.Domain.Vectors;
 using SeldeLia.DevKit.AIChatBot.Dtos.Chats;
 using SeldeLia.DevKit.AIChatBot.Infrastructure.Services;
 using SeldeLia.DevKit.AIChatBot.Services.Chats;
-using SeldeLia.DevKit.Application.Srvices;
+using SeldeLia.DevKit.Application.Services;
 using SeldeLia.DevKit.Contracts.Consumers.AIChatBotMessages;
 using SeldeLia.DevKit.Core.Extensions;
 using SeldeLia.DevKit.Domain.Entities;
@@ -131,10 +131,6 @@ internal class SendMessageToBot : INotificationHandler<MessageAdded>
                 // publish.
                 await _requestDispatcher.PublishEvent(new BotStreamContentStopped(request.ChatId, request.BotId, request.UserId), CancellationToken.None);
             }
-            catch
-            {
-                throw;
-            }
 
             // Runs after a cancel as well, so a partial reply (possibly empty) is still saved and
             // billed; no token is passed, as the original one may already be cancelled.
@@ -245,7 +241,7 @@ internal class SendMessageToBot : INotificationHandler<MessageAdded>
 
     private void LogSuccessfulMessage(MessageAdded request, Bot bot)
     {
-        _logger.LogInformation("Sent message by user {UserId} to AI model {ModelName} via bot {BoId}", request.UserId, bot.LLMParameters.ModelName, bot.Id);
+        _logger.LogInformation("Sent message by user {UserId} to AI model {ModelName} via bot {BotId}", request.UserId, bot.LLMParameters.ModelName, bot.Id);
     }
 
     private void LogCanceledMessage(MessageAdded request, Bot bot)

@@ -337,7 +337,7 @@ public sealed class Bot : AggregateRoot
             {
                 if (InputTokensPerCredit < 1)
                 {
-                    throw BotExceptions.InputTokensPerCreditMinuteMinRangeIsInvalid(min: 1);
+                    throw BotExceptions.InputTokensPerCreditMinRangeIsInvalid(min: 1);
                 }
 
                 if (OutputTokensPerCredit < 1)

@@ -150,7 +150,7 @@ internal static class BotExceptions
       [MessagePlaceholder.CreateResource(AIChatBotResource.FreeCredits, typeof(AIChatBotResource)), MessagePlaceholder.CreatePlainText(min.ToString())]);
   }
 
-  internal static DomainException InputTokensPerCreditMinuteMinRangeIsInvalid(int min)
+  internal static DomainException InputTokensPerCreditMinRangeIsInvalid(int min)
   {
     return new DomainException(
       "Min_Range_Error",

@@ -35,8 +35,8 @@ public class Prompt : Entity
 
         // The localization is stored under the culture current at call time, not a fixed default.
         var currentCulture = culture.GetCurrentCultureName();
-        var localizedBot = LocalizedPrompt.Create(title, content, currentCulture, tokens);
-        prompt.Localizations.Add(localizedBot);
+        var localizedPrompt = LocalizedPrompt.Create(title, content, currentCulture, tokens);
+        prompt.Localizations.Add(localizedPrompt);
 
         prompt.CheckPolicies();
 
@@ -55,12 +55,12 @@ public class Prompt : Entity
 
         // Update builds the replacement before removing the old entry, so a validation failure in
         // LocalizedPrompt.Create leaves the existing localization in place.
-        var localizedBot = Localizations.FirstOrDefault(l => l.Culture == currentCulture);
-        var newLocalizedBot = LocalizedPrompt.Create(title, content, currentCulture, tokens);
+        var localizedPrompt = Localizations.FirstOrDefault(l => l.Culture == currentCulture);
+        var newLocalizedPrompt = LocalizedPrompt.Create(title, content, currentCulture, tokens);
 
-        if (localizedBot != null)
-            Localizations.Remove(localizedBot);
-        Localizations.Add(newLocalizedBot);
+        if (localizedPrompt != null)
+            Localizations.Remove(localizedPrompt);
+        Localizations.Add(newLocalizedPrompt);
 
         CheckPolicies();
     }

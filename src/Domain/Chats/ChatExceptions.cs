@@ -2,7 +2,6 @@ using SeldeLia.DevKit.Core.Exceptions;
 using SeldeLia.DevKit.Core.Resources;
 using SeldeLia.DevKit.Domain.Exceptions;
 using SeldeLia.DevKit.AIChatBot.Resources;
-using IS = SeldeLia.DevKit.AIChatBot.Resources.AIChatBotResource;
 
 namespace SeldeLia.DevKit.AIChatBot.Domain.Chats;
 
@@ -17,28 +16,28 @@ internal static class ChatExceptions {
     /// unchanged so the core message still resolves.
     /// </summary>
     public static DomainException BotIdIsRequired() {
-        return new DomainException("Required", typeof(CoreResource), [ MessagePlaceholder.CreateResource(IS.BotId, typeof(AIChatBotResource)) ]);
+        return new DomainException("Required", typeof(CoreResource), [ MessagePlaceholder.CreateResource(AIChatBotResource.BotId, typeof(AIChatBotResource)) ]);
     }
     public static DomainException UserIdIsRequired() {
-        return new DomainException("Required", typeof(CoreResource), [ MessagePlaceholder.CreateResource(IS.UserId, typeof(AIChatBotResource)) ]);
+        return new DomainException("Required", typeof(CoreResource), [ MessagePlaceholder.CreateResource(AIChatBotResource.UserId, typeof(AIChatBotResource)) ]);
     }
     public static DomainException PreviewIsRequired() {
-        return new DomainException("Required", typeof(CoreResource), [ MessagePlaceholder.CreateResource(IS.Preview, typeof(AIChatBotResource)) ]);
+        return new DomainException("Required", typeof(CoreResource), [ MessagePlaceholder.CreateResource(AIChatBotResource.Preview, typeof(AIChatBotResource)) ]);
     }
     public static DomainException ContentIsRequired() {
-        return new DomainException("Required", typeof(CoreResource), [ MessagePlaceholder.CreateResource(IS.Content, typeof(AIChatBotResource)) ]);
+        return new DomainException("Required", typeof(CoreResource), [ MessagePlaceholder.CreateResource(AIChatBotResource.Content, typeof(AIChatBotResource)) ]);
     }
     public static DomainException FileNameIsRequired() {
-        return new DomainException("Required", typeof(CoreResource), [ MessagePlaceholder.CreateResource(IS.FileName, typeof(AIChatBotResource)) ]);
+        return new DomainException("Required", typeof(CoreResource), [ MessagePlaceholder.CreateResource(AIChatBotResource.FileName, typeof(AIChatBotResource)) ]);
     }
     public static DomainException FileUrlIsRequired() {
-        return new DomainException("Required", typeof(CoreResource), [ MessagePlaceholder.CreateResource(IS.FileUrl, typeof(AIChatBotResource)) ]);
+        return new DomainException("Required", typeof(CoreResource), [ MessagePlaceholder.CreateResource(AIChatBotResource.FileUrl, typeof(AIChatBotResource)) ]);
     }
     /// <summary>
     /// The minimum is passed as plain text, so it appears unlocalized, for example "0" for a
     /// minimum of zero.
     /// </summary>
     internal static DomainException TokensMinRangeIsInvalid(int min) {
-        return new DomainException("Min_Range_Error", typeof(CoreResource), [ MessagePlaceholder.CreateResource(IS.Tokens, typeof(AIChatBotResource)), MessagePlaceholder.CreatePlainText(min.ToString()) ]);
+        return new DomainException("Min_Range_Error", typeof(CoreResource), [ MessagePlaceholder.CreateResource(AIChatBotResource.Tokens, typeof(AIChatBotResource)), MessagePlaceholder.CreatePlainText(min.ToString()) ]);
     }
 }

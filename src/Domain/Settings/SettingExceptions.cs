@@ -107,7 +107,7 @@ internal static class SettingExceptions
                 MessagePlaceholder.CreatePlainText(min.ToString())]);
     }
 
-    internal static DomainException InputTokensPerCreditMinuteMinRangeIsInvalid(int min)
+    internal static DomainException InputTokensPerCreditMinRangeIsInvalid(int min)
     {
         return new DomainException("Min_Range_Error",
             typeof(CoreResource),

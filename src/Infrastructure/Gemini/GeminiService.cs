@@ -359,7 +359,7 @@ internal class GeminiService : IGeminiService
         }
         catch (Exception ex)
         {
-            _logger.LogError(ex, "Error calling Gemini 2.5 Flash Image API. Exeption Message = {ExeptionMessage}", ex.Message);
+            _logger.LogError(ex, "Error calling Gemini 2.5 Flash Image API. Exception Message = {ExceptionMessage}", ex.Message);
 
             // Publishing is wrapped so that a dispatcher failure cannot replace the original
             // exception; the method still ends in the throw below. When the try fails on a

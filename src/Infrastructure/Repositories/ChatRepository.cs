@@ -92,10 +92,10 @@ internal class ChatRepository(AIChatBotDbContext dbContext)
 
     public async Task<long> GetUsersCountByBotId(string id)
     {
-        FilterDefinition<Chat> statusFilter = Builders<Chat>.Filter.Eq(c => c.BotId, id);
+        FilterDefinition<Chat> filter = Builders<Chat>.Filter.Eq(c => c.BotId, id);
         // Distinct values come back to the client and are counted there, so memory grows with the
         // number of users of the bot.
-        long distinctUserCount = (await (await _chats.DistinctAsync<string>("UserId", statusFilter)).ToListAsync()).Count;
+        long distinctUserCount = (await (await _chats.DistinctAsync<string>("UserId", filter)).ToListAsync()).Count;
 
         return distinctUserCount;
     }

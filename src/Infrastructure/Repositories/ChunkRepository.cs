@@ -9,9 +9,9 @@ internal class ChunkRepository : IChunkRepository
 {
 	private readonly QdrantClient _client;
 
-	public ChunkRepository(AIChatBotSettings aIChatBotSettings)
+	public ChunkRepository(AIChatBotSettings settings)
 	{
-		var qdrantSettings = aIChatBotSettings.QdrantDB;
+		var qdrantSettings = settings.QdrantDB;
 		_client = new QdrantClient(
 			host: qdrantSettings.Host,
 			port: qdrantSettings.Port,

@@ -28,22 +28,23 @@ internal class EmbeddingRepository : MongoDbBaseAggregateRepository<Embedding>, 
     #region Methods
 
     /// <summary>
-    /// A name counts as unique when no record has it, or when the record that has it is the bot
-    /// itself, so renaming a bot to its current name passes. Only the first match is checked.
+    /// A name counts as unique when no record has it, or when the record that has it is the
+    /// knowledge base itself, so renaming one to its current name passes. Only the first match is
+    /// checked.
     /// </summary>
-    public bool DisplayNameIsUnique(string botId, string name)
+    public bool DisplayNameIsUnique(string id, string name)
     {
         var result = _embeddings.Find(e => e.DisplayName == name).FirstOrDefault();
-        return result == null || result.Id == botId;
+        return result == null || result.Id == id;
     }
 
     /// <summary>
     /// Same rule as the display name check, matched on the system name instead.
     /// </summary>
-    public bool SystemNameIsUnique(string botId, string name)
+    public bool SystemNameIsUnique(string id, string name)
     {
         var result = _embeddings.Find(e => e.SystemName == name).FirstOrDefault();
-        return result == null || result.Id == botId;
+        return result == null || result.Id == id;
     }
 
     #endregion

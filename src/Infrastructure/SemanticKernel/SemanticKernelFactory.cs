@@ -49,9 +49,9 @@ public class SemanticKernelFactory(IEncryptionService encryptionService)
         return chatCompletion.GetStreamingChatMessageContentsAsync(chatHistory, settings, kernel, cancellationToken);
     }
 
-    public async Task<IChatCompletionService> GetChatCompletionService(LLMParameters lLMParameters)
+    public async Task<IChatCompletionService> GetChatCompletionService(LLMParameters parameters)
     {
-        var kernel = await BuildKernel(lLMParameters);
+        var kernel = await BuildKernel(parameters);
         
         return kernel.GetRequiredService<IChatCompletionService>();
     }

@@ -1,6 +1,6 @@
 using SeldeLia.DevKit.AIChatBot.Domain.Bots;
 using SeldeLia.DevKit.AIChatBot.Domain.Chats;
-using SeldeLia.DevKit.Application.Srvices;
+using SeldeLia.DevKit.Application.Services;
 
 using Microsoft.SemanticKernel;
 using Microsoft.SemanticKernel.ChatCompletion;
@@ -44,9 +44,9 @@ public class AIChatProviderFactory : IAIChatProviderFactory
                 cancellationToken: cancellationToken);
     }
 
-    private async Task<IChatCompletionService> GetChatCompletionService(LLMParameters lLMParameters)
+    private async Task<IChatCompletionService> GetChatCompletionService(LLMParameters parameters)
     {
-        var kernel = await CreateKernelAsync(lLMParameters);
+        var kernel = await CreateKernelAsync(parameters);
 
         return kernel.GetRequiredService<IChatCompletionService>();
     }

@@ -46,7 +46,7 @@ internal class UseCreditUseCase(ICreditRepository creditRepository,
         }
         else
         {
-            if (bot!.CreditsPerRequest is not null && request.TokenType == TokenType.Output)
+            if (bot.CreditsPerRequest is not null && request.TokenType == TokenType.Output)
             {
                 credits = bot.CreditsPerRequest.Value;
             }
@@ -54,12 +54,12 @@ internal class UseCreditUseCase(ICreditRepository creditRepository,
             {
                 // All four counts are summed whatever the token type. Example: 10 + 200 + 50 + 40
                 // = 300 tokens.
-                var inputTokens = request.MessageTokens +
+                var totalTokens = request.MessageTokens +
                 request.HistoryTokens +
                 request.PromptTokens +
                 request.EmbeddingTokens;
 
-                credits = _creditCalculator.CalculateCredits(inputTokens,
+                credits = _creditCalculator.CalculateCredits(totalTokens,
                     request.TokenType,
                     bot.InputTokensPerCredit,
                     bot.OutputTokensPerCredit);
@@ -73,8 +73,8 @@ internal class UseCreditUseCase(ICreditRepository creditRepository,
                 // If the chat or message is not found, the computed charge is kept.
                 if (chat is not null)
                 {
-                    var reqMessage = chat.GetMessage(request.MessageId);
-                    if (reqMessage is not null && reqMessage.Attachments.Any() != true)
+                    var message = chat.GetMessage(request.MessageId);
+                    if (message is not null && !message.Attachments.Any())
                     {
                         _logger.LogInformation("Credits calculation was ignored on message {MessageId} because it has no attachments.", request.MessageId);
                         credits = 0;

@@ -31,7 +31,7 @@ internal class UpdateEmbeddingUseCase(
 
         // The version is captured before Update changes the entity. The save then succeeds only if
         // the stored copy still has the version that was read.
-        var embeddingFromRequestVersion = embedding.Version;
+        var previousVersion = embedding.Version;
 
         // The repository and encryption service are passed in because Update may need to look up
         // stored data and to encrypt the API key.
@@ -51,7 +51,7 @@ internal class UpdateEmbeddingUseCase(
 
         // If another writer saved the record after it was read, this save conflicts rather than
         // overwriting that writer's change.
-        await _embeddingRepository.ConcurrencySafeUpdateAsync(embedding, embeddingFromRequestVersion);
+        await _embeddingRepository.ConcurrencySafeUpdateAsync(embedding, previousVersion);
 
         // Events are published only after a successful save. A failed concurrency check throws
         // first, so no events go out.
