@@ -110,15 +110,13 @@ namespace SeldeLia.DevKit.AIChatBot.Infrastructure
         private string ExtractText(string fileName, byte[] fileBytes)
         {
             var extension = Path.GetExtension(fileName)?.ToLowerInvariant(); // .txt, .pdf, .docx
-            var content = extension switch
+            return extension switch
             {
                 ".txt" => Encoding.UTF8.GetString(fileBytes),
                 ".pdf" => ExtractTextFromPdf(fileBytes),
                 ".docx" => ExtractTextFromWord(fileBytes),
                 _ => string.Empty
             };
-
-            return content;
         }
 
         private string ExtractTextFromWord(byte[] fileBytes)

@@ -195,7 +195,7 @@ public sealed class Chat : AggregateRoot
             .Replace("\r", " ")
             .Replace("\n", " ")
             .Replace(Environment.NewLine, " ")
-            .Trim();;
+            .Trim();
 
         if (preview.Length > 25)
         {

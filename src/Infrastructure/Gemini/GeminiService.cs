@@ -40,24 +40,15 @@ internal class GeminiService : IGeminiService
 
         parts.Add(new { text = message });
 
-        var apiKey = parameters.ApiKey;
-        var model = parameters.ModelName;
-        var partsArray = parts.ToArray();
-        // The casts to double? suit the JSON generationConfig, and a null value is serialized as a
-        // JSON null.
-        var temperature = (double?)parameters.Temperature;
-        var topK = parameters.TopK;
-        var topP = (double?)parameters.TopP;
-        var maxOutputTokens = parameters.MaxOutputTokens;
-
+        // A null sampling value is sent as a JSON null.
         return await GenerateImageInternalAsync(
-            apiKey: apiKey,
-            model: model,
-            parts: partsArray,
-            temperature: temperature,
-            topK: topK,
-            topP: topP,
-            maxOutputTokens: maxOutputTokens
+            apiKey: parameters.ApiKey,
+            model: parameters.ModelName,
+            parts: parts.ToArray(),
+            temperature: parameters.Temperature,
+            topK: parameters.TopK,
+            topP: parameters.TopP,
+            maxOutputTokens: parameters.MaxOutputTokens
         );
     }
 
@@ -94,22 +85,14 @@ internal class GeminiService : IGeminiService
             }
         });
 
-        var apiKey = parameters.ApiKey;
-        var model = parameters.ModelName;
-        var partsArray = parts.ToArray();
-        var temperature = (double?)parameters.Temperature;
-        var topK = parameters.TopK;
-        var topP = (double?)parameters.TopP;
-        var maxOutputTokens = parameters.MaxOutputTokens;
-
         return await GenerateImageInternalAsync(
-            apiKey: apiKey,
-            model: model,
-            parts: partsArray,
-            temperature: temperature,
-            topK: topK,
-            topP: topP,
-            maxOutputTokens: maxOutputTokens
+            apiKey: parameters.ApiKey,
+            model: parameters.ModelName,
+            parts: parts.ToArray(),
+            temperature: parameters.Temperature,
+            topK: parameters.TopK,
+            topP: parameters.TopP,
+            maxOutputTokens: parameters.MaxOutputTokens
         );
     }
 
@@ -150,22 +133,14 @@ internal class GeminiService : IGeminiService
             });
         }
 
-        var apiKey = parameters.ApiKey;
-        var model = parameters.ModelName;
-        var partsArray = parts.ToArray();
-        var temperature = (double?)parameters.Temperature;
-        var topK = parameters.TopK;
-        var topP = (double?)parameters.TopP;
-        var maxOutputTokens = parameters.MaxOutputTokens;
-
         return await GenerateImageInternalAsync(
-            apiKey: apiKey,
-            model: model,
-            parts: partsArray,
-            temperature: temperature,
-            topK: topK,
-            topP: topP,
-            maxOutputTokens: maxOutputTokens
+            apiKey: parameters.ApiKey,
+            model: parameters.ModelName,
+            parts: parts.ToArray(),
+            temperature: parameters.Temperature,
+            topK: parameters.TopK,
+            topP: parameters.TopP,
+            maxOutputTokens: parameters.MaxOutputTokens
         );
     }
 

@@ -40,26 +40,20 @@ internal class ChatRepository(AIChatBotDbContext dbContext)
         SortDefinition<Chat> sortCondition = Builders<Chat>.Sort.Descending(u => u.CreationTime.DateTime);
 
         // All matching chats are loaded with no paging.
-        IEnumerable<Chat> result = await _chats.Find(filter).Sort(sortCondition).ToListAsync();
-
-        return result;
+        return await _chats.Find(filter).Sort(sortCondition).ToListAsync();
     }
 
     public async Task<long> CountAsync(string? term, string botId, DateTime? fromDateTime, DateTime? toDateTime)
     {
         // An empty userId adds no user condition, so chats of every user of the bot are counted.
         FilterDefinition<Chat> filter = GetFilter(term, botId, "", fromDateTime, toDateTime);
-        long result = await _chats.CountDocumentsAsync(filter);
-
-        return result;
+        return await _chats.CountDocumentsAsync(filter);
     }
 
     public async Task<long> CountByBotId(string botId)
     {
         FilterDefinition<Chat> filter = Builders<Chat>.Filter.Eq(c => c.BotId, botId);
-        long totalCount = await _chats.CountDocumentsAsync(filter);
-
-        return totalCount;
+        return await _chats.CountDocumentsAsync(filter);
     }
 
     public async Task<IEnumerable<Chat>> SearchAsync(string? term, string botId, int pageNumber, int recordsPerPage, SortOrder sortOrder, DateTime? fromDateTime, DateTime? toDateTime)
@@ -73,21 +67,17 @@ internal class ChatRepository(AIChatBotDbContext dbContext)
         // pageNumber is 1-based: page 1 skips 0, page 3 with 20 per page skips 40. A pageNumber of
         // 0 or below gives a negative skip.
         int recordsToSkip = recordsPerPage * (pageNumber - 1);
-        IEnumerable<Chat> result = await _chats.Find(filter)
+        return await _chats.Find(filter)
             .Sort(sortCondition)
             .Skip(recordsToSkip)
             .Limit(recordsPerPage)
             .ToListAsync();
-
-        return result;
     }
 
     public async Task<long> UsersCount(string userId)
     {
         FilterDefinition<Chat> filter = Builders<Chat>.Filter.Eq(c => c.UserId, userId);
-        long totalCount = await _chats.CountDocumentsAsync(filter);
-
-        return totalCount;
+        return await _chats.CountDocumentsAsync(filter);
     }
 
     public async Task<long> GetUsersCountByBotId(string id)
@@ -95,17 +85,13 @@ internal class ChatRepository(AIChatBotDbContext dbContext)
         FilterDefinition<Chat> filter = Builders<Chat>.Filter.Eq(c => c.BotId, id);
         // Distinct values come back to the client and are counted there, so memory grows with the
         // number of users of the bot.
-        long distinctUserCount = (await (await _chats.DistinctAsync<string>("UserId", filter)).ToListAsync()).Count;
-
-        return distinctUserCount;
+        return (await (await _chats.DistinctAsync<string>("UserId", filter)).ToListAsync()).Count;
     }
 
     public async Task<long> GetChatsCountByBotId(string id)
     {
         FilterDefinition<Chat> filter = Builders<Chat>.Filter.Eq(c => c.BotId, id);
-        long totalCount = await _chats.CountDocumentsAsync(filter);
-
-        return totalCount;
+        return await _chats.CountDocumentsAsync(filter);
     }
 
     public async Task<long> GetMessagesCountByBotId(string id)
@@ -142,9 +128,7 @@ internal class ChatRepository(AIChatBotDbContext dbContext)
             Builders<Chat>.Filter.Eq(c => c.BotId, botId));
 
         // Get the total count of chats (equivalent to COUNT(Id))
-        long totalCount = await _chats.CountDocumentsAsync(filter);
-
-        return totalCount;
+        return await _chats.CountDocumentsAsync(filter);
     }
 
     public async Task<long> GetUserMessagesCountByBotId(string userId, string botId)
@@ -206,9 +190,7 @@ internal class ChatRepository(AIChatBotDbContext dbContext)
             .SortBy(g => g.Date)
             .ToListAsync();
 
-        Dictionary<DateTime, long> result = stats.ToDictionary(r => r.Date, r => r.Count);
-
-        return result;
+        return stats.ToDictionary(r => r.Date, r => r.Count);
     }
 
     public async Task<Dictionary<DateTime, long>> GetMessagesCountByDay(string userId, string botId, DateTime fromDateTime, DateTime toDateTime)
@@ -338,7 +320,7 @@ internal class ChatRepository(AIChatBotDbContext dbContext)
     // Helper method to reduce code duplication
     private async Task<long> CountUserChatsAndMessages(string userId, string botId, DateTime fromTime)
     {
-        // Step 1: Count chat documents since fromTime
+        // Count chat documents since fromTime
         FilterDefinition<Chat> chatFilter = Builders<Chat>.Filter.Eq(c => c.UserId, userId) &
                                             Builders<Chat>.Filter.Eq(c => c.BotId, botId) &
                                             Builders<Chat>.Filter.Gte(c => c.CreationTime.DateTime, fromTime);
@@ -363,7 +345,7 @@ internal class ChatRepository(AIChatBotDbContext dbContext)
         int messagesCount = result.Sum(chat => chat.Messages.Count(m => m.CreationTime.DateTime >= fromTime && m.Sender == MessageSender.User));
 
 
-        // Step 3: Combine the results (sum of chatsCount + messagesCount)
+        // Combine the results (sum of chatsCount + messagesCount)
         return chatsCount + messagesCount;
     }
 }

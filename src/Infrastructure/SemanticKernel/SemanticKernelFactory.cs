@@ -174,20 +174,19 @@ public class SemanticKernelFactory(IEncryptionService encryptionService)
         }
 
         // Sorting uses the local DateTime part of the offset time, so the offset is ignored.
-        foreach (var messageHistory in messagesHistory.OrderBy(m => m.CreationTime.DateTime))
+        foreach (var message in messagesHistory.OrderBy(m => m.CreationTime.DateTime))
         {
-            var sender = (MessageSender)messageHistory.Sender;
-            switch (sender)
+            switch (message.Sender)
             {
                 case MessageSender.User:
 
-                    chatHistory.AddUserMessage(messageHistory.Content!);
+                    chatHistory.AddUserMessage(message.Content!);
                     break;
 
                 // Every sender other than User is treated as the assistant.
                 default:
 
-                    chatHistory.AddAssistantMessage(messageHistory.Content!);
+                    chatHistory.AddAssistantMessage(message.Content!);
                     break;
             }
         }

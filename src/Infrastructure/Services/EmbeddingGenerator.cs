@@ -24,10 +24,7 @@ internal class EmbeddingGenerator(SemanticKernelFactory semanticKernelFactory) :
         if (texts == null || texts.Count == 0)
             return null;
 
-        var service = _semanticKernelFactory.GetEmbeddingService(provider, apiKey, modelName, endpoint);
-
-        // GetEmbeddingService already returns this interface, so the cast never changes the type.
-        ITextEmbeddingGenerationService textEmbeddingGenerationService = (ITextEmbeddingGenerationService)service;
+        var textEmbeddingGenerationService = _semanticKernelFactory.GetEmbeddingService(provider, apiKey, modelName, endpoint);
 
         // All texts go to the provider in one call, and the vectors come back in the same order as
         // the input list.

@@ -29,8 +29,7 @@ internal class EmbeddingService : ApplicationService, IEmbeddingService
     {
         // The argument order must match the AddDocumentRequest constructor. Swapping arguments of
         // the same type, such as FileName and Title, still compiles but sends wrong data.
-        var result = await _requestDispatcher.SendCommand(new AddDocumentRequest(input.EmbeddingId, input.FileName, input.ChunkSizeInTokens, input.FileBytes, input.Title));
-        return result;
+        return await _requestDispatcher.SendCommand(new AddDocumentRequest(input.EmbeddingId, input.FileName, input.ChunkSizeInTokens, input.FileBytes, input.Title));
     }
 
     public async Task<Result<CommandResult>> CreateEmbedding(CreateEmbeddingDto input)
@@ -38,16 +37,15 @@ internal class EmbeddingService : ApplicationService, IEmbeddingService
         // Arguments are positional. Dimension, MaxSimilarChunks and MinSimilarityScore must stay
         // in constructor order, because same-typed values can be swapped without a compile error.
         // The create request carries no Endpoint.
-        var result = await _requestDispatcher.SendCommand(new CreateEmbeddingRequest(input.DisplayName,
-                                                                                     input.SystemName,
-                                                                                     input.ApiKey,
-                                                                                     input.Provider,
-                                                                                     input.ModelName,
-                                                                                     input.Dimension,
-                                                                                     input.DistanceMetric,
-                                                                                     input.MaxSimilarChunks,
-                                                                                     input.MinSimilarityScore));
-        return result;
+        return await _requestDispatcher.SendCommand(new CreateEmbeddingRequest(input.DisplayName,
+                                                                               input.SystemName,
+                                                                               input.ApiKey,
+                                                                               input.Provider,
+                                                                               input.ModelName,
+                                                                               input.Dimension,
+                                                                               input.DistanceMetric,
+                                                                               input.MaxSimilarChunks,
+                                                                               input.MinSimilarityScore));
     }
 
     /// <summary>
@@ -56,14 +54,12 @@ internal class EmbeddingService : ApplicationService, IEmbeddingService
     /// </summary>
     public async Task<Result<GetEmbeddingDto>> GetEmbedding(string id)
     {
-        var result = await _requestDispatcher.SendQuery(new GetEmbeddingRequest(id));
-        return result;
+        return await _requestDispatcher.SendQuery(new GetEmbeddingRequest(id));
     }
 
     public async Task<Result<IEnumerable<GetEmbeddingDto>>> GetEmbeddings()
     {
-        var result = await _requestDispatcher.SendQuery(new GetEmbeddingsRequest());
-        return result;
+        return await _requestDispatcher.SendQuery(new GetEmbeddingsRequest());
     }
 
     /// <summary>
@@ -71,8 +67,7 @@ internal class EmbeddingService : ApplicationService, IEmbeddingService
     /// </summary>
     public async Task<Result<CommandResult>> RemoveDocument(string embeddingId, string documentId)
     {
-        var result = await _requestDispatcher.SendCommand(new RemoveDocumentRequest(embeddingId, documentId));
-        return result;
+        return await _requestDispatcher.SendCommand(new RemoveDocumentRequest(embeddingId, documentId));
     }
 
     /// <summary>
@@ -81,8 +76,7 @@ internal class EmbeddingService : ApplicationService, IEmbeddingService
     /// </summary>
     public async Task<Result<CommandResult>> RemoveEmbedding(string id)
     {
-        var result = await _requestDispatcher.SendCommand(new RemoveEmbeddingRequest(id));
-        return result;
+        return await _requestDispatcher.SendCommand(new RemoveEmbeddingRequest(id));
     }
 
     public async Task<Result<CommandResult>> UpdateEmbedding(string id, UpdateEmbeddingDto input)
@@ -90,17 +84,16 @@ internal class EmbeddingService : ApplicationService, IEmbeddingService
         // The id comes from the route argument, not from the DTO. Endpoint sits between
         // MaxSimilarChunks and MinSimilarityScore here, so its position must match the
         // UpdateEmbeddingRequest constructor.
-        var result = await _requestDispatcher.SendCommand(new UpdateEmbeddingRequest(id,
-                                                                                     input.DisplayName,
-                                                                                     input.SystemName,
-                                                                                     input.ApiKey,
-                                                                                     input.Provider,
-                                                                                     input.ModelName,
-                                                                                     input.Dimension,
-                                                                                     input.DistanceMetric,
-                                                                                     input.MaxSimilarChunks,
-                                                                                     input.Endpoint,
-                                                                                     input.MinSimilarityScore));
-        return result;
+        return await _requestDispatcher.SendCommand(new UpdateEmbeddingRequest(id,
+                                                                               input.DisplayName,
+                                                                               input.SystemName,
+                                                                               input.ApiKey,
+                                                                               input.Provider,
+                                                                               input.ModelName,
+                                                                               input.Dimension,
+                                                                               input.DistanceMetric,
+                                                                               input.MaxSimilarChunks,
+                                                                               input.Endpoint,
+                                                                               input.MinSimilarityScore));
     }
 }

@@ -18,10 +18,10 @@ public interface IEmbeddingService
 
     Task<Result<CommandResult>> RemoveEmbedding(string id);
 
+    Task<Result<CommandResult>> AddDocument(AddDocumentDto input);
+
     /// <summary>
     /// Documents belong to an embedding and are removed by both ids.
     /// </summary>
-    Task<Result<CommandResult>> AddDocument(AddDocumentDto input);
-
     Task<Result<CommandResult>> RemoveDocument(string embeddingId, string documentId);
 }

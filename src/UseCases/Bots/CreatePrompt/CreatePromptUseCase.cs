@@ -55,7 +55,7 @@ internal class CreatePromptUseCase : BaseCommandHandler,
 
         // Events are published only after the save, so no event goes out for a prompt that was
         // never stored.
-        await base.PublishDomainEventsAsync(bot.GetDomainEvents());
+        await PublishDomainEventsAsync(bot.GetDomainEvents());
 
 
         // The result carries the bot's id, not an id for the new prompt.

@@ -84,7 +84,7 @@ internal class GetChatDetailsUseCase(IMapper mapper, IChatRepository chatReposit
         foreach (var messageDetails in detailedMessages)
         {
             var tokenization = messageDetails.Credit.Usage.Tokenization;
-            if (tokenization.TokenType != default(TokenType))
+            if (tokenization.TokenType != TokenType.Input)
             {
                 totalOutputTokens += tokenization.MessageTokens;
             }
