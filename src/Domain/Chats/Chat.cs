@@ -26,7 +26,7 @@ public sealed class Chat : AggregateRoot
 
         // Runs before the event and change tracking, so a chat that fails validation never raises
         // ChatCreated.
-        this.CheckPolicies();
+        CheckPolicies();
 
         AddDomainEvent(new ChatCreated(Id, BotId, UserId, AuthenticationState, Metadata));
 
